@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace gartaren.eleven.ludo {
+    public class CheatManager : MonoBehaviour {
+
+        public GameManager GM;
+        public CheatHandler[] Team;
+    }
+}

@@ -22,6 +22,7 @@ public class ChatSystemHandler : MonoBehaviour
 	void Start ()
 	{
 		SetChatMessages ();
+		SetEmoticons ();
 		SelectTextMessage ();
 	}
 

@@ -21,7 +21,8 @@ public class DatabaseManager : MonoBehaviour {
     public string adPhotoURL;
     public string adAppURL;
 	void Start () {
-		
+		GetLatestVersion();
+		GetAdvertisement();
 	}
     void GetAdvertisement() {
         string url = "https://www.ludo-games.example/games/Ultimate_Ludo/UpdateManager.php?command=GetAdvertisement";

@@ -64,6 +64,13 @@ namespace gartaren.eleven.ludo
                     moves = _gameManager._movesHandler.yellowMoves;
                     break;
             }
+            CheatHandler cheat = _cheats.Team[(int)currentTeam];
+            PieceManager cheatPiece = pieceManagers[cheat.CheatPieceIndex()];
+            if(cheat.IsCheatOn() && ((cheatPiece.IsAsleep() && _gameManager.RolledA5() && !_moves.IsASpecialMove() && _board.tiles[moves[0]].tileContentParent.childCount != 2)
+                || (cheatPiece.IsAwake() && _moves.AwakePieceHasValidMove(cheatPiece) && !HasBlockades(cheatPiece.Team, cheatPiece.GetIndex(), GameRules.diceValue, moves) && !HasOppnInSafeTile(cheatPiece.Team, cheatPiece.GetIndex(), GameRules.diceValue, moves)))){
+                cheatPiece.OnPlayPiece();
+                return;
+            }
             List<int> awakePieces = new List<int>();
             if(_gameManager.RolledA5() && GameRules.diceValue != 20 && GameRules.diceValue != 10){
                 int n = -1;

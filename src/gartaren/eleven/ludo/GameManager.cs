@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using static GameRules;
+using static gartaren.eleven.ludo.GameRules;
 
 namespace gartaren.eleven.ludo
 {
@@ -179,6 +179,10 @@ namespace gartaren.eleven.ludo
 							Debug.Log ("Got inside the loop");
 							PlayerDisconnectedFromGame (string.Empty);
 						}
+						else if (isGamePaused && IsOnlineMultiplayer ())
+						{
+							_photon.photonView.RPC("GetLatestBoard", PhotonTargets.MasterClient, OnlineTag, PhotonNetwork.player);
+						}
 					}
 				}
 			}
@@ -339,7 +343,7 @@ namespace gartaren.eleven.ludo
 				System.Random random = new System.Random();
 				//Set CurrentTurn
 				if (IsVs2()) {
-					if(_localPvPSettings.SelectedSet == LocalMultiplayerSettingsHandler.LocalSet2Modes.Blue_Green) {
+					if(_localPvPSettings.SelectedSet == LocalMultiplayerSettingsHandler.Set.Set1) {
 						CurrentTurn = Team.Blue;
 						_screenManager._profile.playerProfileObjects[1].SetActive(false);
 						_screenManager.LoadProfilesIntoHolders(0, "Guest", string.Empty, _localPvPSettings.blueTeamName.text, random.Next(0, 18), 0);
@@ -353,7 +357,7 @@ namespace gartaren.eleven.ludo
 						_screenManager.LoadProfilesIntoHolders(3, "Guest", string.Empty, _localPvPSettings.yellowTeamName.text, random.Next(0, 18), 0);
 					}
 				} else if (IsVs3()) {
-					if(_localPvPSettings.SelectSetx3 == LocalMultiplayerSettingsHandler.LocalSet3Modes.Blue_Gr_Ye) {
+					if(_localPvPSettings.SelectSetx3 == LocalMultiplayerSettingsHandler.Set.Set1) {
 						CurrentTurn = Team.Blue;
 						_screenManager.LoadProfilesIntoHolders(0, "Guest", string.Empty, _localPvPSettings.select3PlayerNames[0].text, random.Next(0, 18), 0);
 						_screenManager.LoadProfilesIntoHolders(1, "Guest", string.Empty, _localPvPSettings.select3PlayerNames[1].text, random.Next(0, 18), 0);
@@ -529,6 +533,10 @@ namespace gartaren.eleven.ludo
 				GameRules.diceValuex2 = r.Next (1, 5);
 			}
 
+			if (_cheats.Team [(int)CurrentTurn].IsCheatOn ()) {
+				GameRules.diceValuex1 = GameRules.diceValuex2 = _cheats.Team [(int)CurrentTurn].CheatRoll ();
+			}
+
 			previous2Team = previous1Team;
 			previous1Team = CurrentTurn;
 
@@ -577,7 +585,7 @@ namespace gartaren.eleven.ludo
 			}
 
 			_board.rollValueLabel [index].text = string.Empty + GameRules.diceValue;
-			_board.AnimateDice (index, true, GameRules.diceValuex1, GameRules.diceValuex2);
+			_board.AnimateDice (index, true, GameRules.diceValuex1, GameRules.diceValuex2, null);
 		}
 
 		public void DiceRolled() {
@@ -648,7 +656,7 @@ namespace gartaren.eleven.ludo
 			}
 			pieceTrans = pieceObject.transform;
 			_screenManager.TurnOffIndicators();
-			_moves.CalculateMoves (currentIndex, pieceObject, pieceTrans, pieceManager, true);
+			_moves.CalculateMoves (currentIndex, pieceObject, pieceTrans, pieceManager, true, null);
 		}
 
 		public void TriggerReason (string text, bool isSpecial = false) {
@@ -1415,7 +1423,7 @@ namespace gartaren.eleven.ludo
 				}
 			} else if (IsLocalMultiplayer ()) {
 				if (Versus == Versus.Vs2) {
-					if (_localPvPSettings.SelectedSet == LocalMultiplayerSettingsHandler.LocalSet2Modes.Blue_Green) {
+					if (_localPvPSettings.SelectedSet == LocalMultiplayerSettingsHandler.Set.Set1) {
 						blueHasFinishedGame = false;
 						redHasFinishedGame = true;
 						greenHasFinishedGame = false;
@@ -1427,7 +1435,7 @@ namespace gartaren.eleven.ludo
 						yellowHasFinishedGame = false;
 					}
 				} else if (Versus == Versus.Vs3) {
-					if (_localPvPSettings.SelectSetx3 == LocalMultiplayerSettingsHandler.LocalSet3Modes.Blue_Gr_Ye) {
+					if (_localPvPSettings.SelectSetx3 == LocalMultiplayerSettingsHandler.Set.Set1) {
 						blueHasFinishedGame = false;
 						redHasFinishedGame = false;
 						greenHasFinishedGame = false;
@@ -1645,6 +1653,26 @@ namespace gartaren.eleven.ludo
 
 		public void RoomSelected() {
 			FindMatch();
+		}
+
+		public void TeamBlueSelected() {
+			PlayerTeam = Team.Blue;
+			LaunchSingleplayerGame();
+		}
+
+		public void TeamRedSelected() {
+			PlayerTeam = Team.Red;
+			LaunchSingleplayerGame();
+		}
+
+		public void TeamGreenSelected() {
+			PlayerTeam = Team.Green;
+			LaunchSingleplayerGame();
+		}
+
+		public void TeamYellowSelected() {
+			PlayerTeam = Team.Yellow;
+			LaunchSingleplayerGame();
 		}
 
 		public void FoundPlayer (string mode, string fbid, string name, int photoID, int level, OnlinePlayerTag player) 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 namespace gartaren.eleven.ludo {
+    public delegate void OnQueueJobComplete ();
     public class GameRules {
         public static int diceValue = 0;
         public static int diceValuex1 = 1;

@@ -1,0 +1,175 @@
+// The host's part of a Unity player, no more: it registers the scene as level 0, loads it, runs the frames,
+// turns the player's commands (taps, typing, the back key, the app to the background) into what the engine
+// stand-in receives, and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using gartaren.eleven.ludo;
+
+namespace Player
+{
+	public class Host
+	{
+		public Host (Action<string> output)
+		{
+			Engine.Reset ();
+			Engine.Output = output;
+			Engine.RegisterLevel (0, Level0.Build);
+			Engine.LoadLevel (0);
+			Engine.Frame ();
+		}
+
+		// Runs one command line; returns false for quit.
+		public bool Do (string line)
+		{
+			string[] words = line.Trim ().Split (' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				return true;
+			switch (words [0]) {
+			case "tap":
+				Tap (Arg (words, 1));
+				break;
+			case "type":
+				Type (Arg (words, 1), words.Length > 2 ? words [2] : string.Empty);
+				break;
+			case "back":
+				Engine.PressBack ();
+				Engine.Frame ();
+				break;
+			case "wait":
+				Wait (float.Parse (Arg (words, 1), CultureInfo.InvariantCulture));
+				break;
+			case "pause":
+				Engine.SetPaused (true);
+				break;
+			case "resume":
+				Engine.SetPaused (false);
+				Engine.Frame ();
+				break;
+			case "show":
+				Engine.Output (Show ());
+				break;
+			case "quit":
+				return false;
+			default:
+				Engine.Output ("commands: tap OBJECT | type OBJECT TEXT | back | wait SECONDS | pause | resume | show | quit");
+				break;
+			}
+			return true;
+		}
+
+		static string Arg (string[] words, int i)
+		{
+			return words.Length > i ? words [i] : string.Empty;
+		}
+
+		// While the app is in the background no frame runs: the time passes for real.
+		public void Wait (float seconds)
+		{
+			if (Engine.Paused)
+				Thread.Sleep ((int)(seconds * 1000));
+			else
+				Engine.Run (seconds);
+		}
+
+		void Tap (string name)
+		{
+			GameObject go = Find (name);
+			if (go == null) {
+				Engine.Output ("no " + name + " on screen");
+				return;
+			}
+			go.SendMessage ("OnClick", SendMessageOptions.DontRequireReceiver);
+			Engine.Frame ();
+		}
+
+		void Type (string name, string text)
+		{
+			GameObject go = Find (name);
+			UIInput input = go == null ? null : go.GetComponent<UIInput> ();
+			UISlider slider = go == null ? null : go.GetComponent<UISlider> ();
+			BoxCollider box = go == null ? null : go.GetComponent<BoxCollider> ();
+			if (input != null && input.enabled && (box == null || box.enabled)) {
+				input.value = text;
+			} else if (slider != null) {
+				slider.value = float.Parse (text, CultureInfo.InvariantCulture);
+			} else {
+				Engine.Output ("no input " + name + " on screen");
+				return;
+			}
+			Engine.Frame ();
+		}
+
+		// An object on screen by name, or by the end of its path (Parent/Child); one that answers a tap first.
+		public static GameObject Find (string name)
+		{
+			GameObject found = null;
+			foreach (GameObject root in Engine.Roots)
+				found = Find (root.transform, name, found);
+			return found;
+		}
+
+		static GameObject Find (Transform t, string name, GameObject found)
+		{
+			if (!t.gameObject.activeInHierarchy)
+				return found;
+			if (Path (t).EndsWith ("/" + name) || t.name == name) {
+				if (found == null || (!Tappable (found) && Tappable (t.gameObject)))
+					found = t.gameObject;
+			}
+			for (int i = 0; i < t.childCount; i++)
+				found = Find (t.GetChild (i), name, found);
+			return found;
+		}
+
+		static bool Tappable (GameObject go)
+		{
+			UIButton button = go.GetComponent<UIButton> ();
+			BoxCollider box = go.GetComponent<BoxCollider> ();
+			return button != null && button.enabled && (box == null || box.enabled);
+		}
+
+		static string Path (Transform t)
+		{
+			return t.parent == null ? "/" + t.name : Path (t.parent) + "/" + t.name;
+		}
+
+		// The active screens under the UI root, each with the text it shows and the buttons that answer a tap.
+		public static string Show ()
+		{
+			StringBuilder sb = new StringBuilder ();
+			foreach (GameObject root in Engine.Roots) {
+				if (!root.activeInHierarchy || root.GetComponent<UIPanel> () == null)
+					continue;
+				for (int i = 0; i < root.transform.childCount; i++) {
+					Transform screen = root.transform.GetChild (i);
+					if (!screen.gameObject.activeInHierarchy)
+						continue;
+					List<string> items = new List<string> ();
+					Collect (screen, items);
+					sb.Append ("[" + screen.name + "] " + string.Join (" | ", items) + "\n");
+				}
+			}
+			return sb.ToString ().TrimEnd ();
+		}
+
+		// Board tiles (named by their number) are left out: their numbers are the board, not the screen's text.
+		static void Collect (Transform t, List<string> items)
+		{
+			if (!t.gameObject.activeInHierarchy || int.TryParse (t.name, out int tile))
+				return;
+			UILabel label = t.GetComponent<UILabel> ();
+			if (label != null && !string.IsNullOrEmpty (label.text) && !items.Contains (label.text.Replace ("\n", " ")))
+				items.Add (label.text.Replace ("\n", " "));
+			if (Tappable (t.gameObject) && !items.Contains ("<" + t.name + ">"))
+				items.Add ("<" + t.name + ">");
+			if (t.GetComponent<UIInput> () != null)
+				items.Add ("{" + t.name + "}");
+			for (int i = 0; i < t.childCount; i++)
+				Collect (t.GetChild (i), items);
+		}
+	}
+}

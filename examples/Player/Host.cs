@@ -114,7 +114,7 @@ namespace Player
 
 		static GameObject Find (Transform t, string name, GameObject found)
 		{
-			if (!t.gameObject.activeInHierarchy)
+			if (!Visible (t))
 				return found;
 			if (Path (t).EndsWith ("/" + name) || t.name == name) {
 				if (found == null || (!Tappable (found) && Tappable (t.gameObject)))
@@ -123,6 +123,18 @@ namespace Player
 			for (int i = 0; i < t.childCount; i++)
 				found = Find (t.GetChild (i), name, found);
 			return found;
+		}
+
+		// Active and not faded out: a widget's or panel's alpha carries on to what it holds, as in NGUI.
+		static bool Visible (Transform t)
+		{
+			if (!t.gameObject.activeInHierarchy)
+				return false;
+			UIWidget widget = t.GetComponent<UIWidget> ();
+			UIPanel panel = t.GetComponent<UIPanel> ();
+			if ((widget != null && widget.alpha <= 0f) || (panel != null && panel.alpha <= 0f))
+				return false;
+			return t.parent == null || Visible (t.parent);
 		}
 
 		static bool Tappable (GameObject go)
@@ -159,7 +171,7 @@ namespace Player
 		// Board tiles (named by their number) are left out: their numbers are the board, not the screen's text.
 		static void Collect (Transform t, List<string> items)
 		{
-			if (!t.gameObject.activeInHierarchy || int.TryParse (t.name, out int tile))
+			if (!Visible (t) || int.TryParse (t.name, out int tile))
 				return;
 			UILabel label = t.GetComponent<UILabel> ();
 			if (label != null && !string.IsNullOrEmpty (label.text) && !items.Contains (label.text.Replace ("\n", " ")))

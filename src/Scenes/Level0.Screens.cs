@@ -61,10 +61,10 @@ namespace gartaren.eleven.ludo {
 			PassAndPlayScreen ();
 
 			t = (sm.selectTeamScreen = Screen ("SelectTeamScreen")).transform;
-			Button ("TeamBlue", t, gm.TeamBlueSelected).GetComponent<UI2DSprite> ().color = regionColors [0];
-			Button ("TeamRed", t, gm.TeamRedSelected).GetComponent<UI2DSprite> ().color = regionColors [1];
-			Button ("TeamGreen", t, gm.TeamGreenSelected).GetComponent<UI2DSprite> ().color = regionColors [2];
-			Button ("TeamYellow", t, gm.TeamYellowSelected).GetComponent<UI2DSprite> ().color = regionColors [3];
+			Button ("TeamBlue", t, () => gm.TeamSelected (0)).GetComponent<UI2DSprite> ().color = regionColors [0];
+			Button ("TeamRed", t, () => gm.TeamSelected (1)).GetComponent<UI2DSprite> ().color = regionColors [1];
+			Button ("TeamGreen", t, () => gm.TeamSelected (2)).GetComponent<UI2DSprite> ().color = regionColors [2];
+			Button ("TeamYellow", t, () => gm.TeamSelected (3)).GetComponent<UI2DSprite> ().color = regionColors [3];
 			Button ("TeamBack", t, sm.OnBackFromSelectTeam);
 
 			t = (sm.selectRoomScreen = Screen ("SelectRoomScreen")).transform;

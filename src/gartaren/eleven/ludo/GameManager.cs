@@ -1655,23 +1655,8 @@ namespace gartaren.eleven.ludo
 			FindMatch();
 		}
 
-		public void TeamBlueSelected() {
-			PlayerTeam = Team.Blue;
-			LaunchSingleplayerGame();
-		}
-
-		public void TeamRedSelected() {
-			PlayerTeam = Team.Red;
-			LaunchSingleplayerGame();
-		}
-
-		public void TeamGreenSelected() {
-			PlayerTeam = Team.Green;
-			LaunchSingleplayerGame();
-		}
-
-		public void TeamYellowSelected() {
-			PlayerTeam = Team.Yellow;
+		public void TeamSelected(int team) {
+			PlayerTeam = (Team)team;
 			LaunchSingleplayerGame();
 		}
 

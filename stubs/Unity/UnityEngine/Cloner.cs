@@ -57,6 +57,21 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined (typeof(SerializeField));
 		}
 
+		// A scene's serialized arrays and lists are never null: Unity gives them empty ones.
+		internal static void EmptyCollections (Component c)
+		{
+			for (Type t = c.GetType (); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
+				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!Serialized (f) || f.GetValue (c) != null)
+						continue;
+					if (f.FieldType.IsArray)
+						f.SetValue (c, Array.CreateInstance (f.FieldType.GetElementType (), 0));
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition () == typeof(List<>))
+						f.SetValue (c, Activator.CreateInstance (f.FieldType));
+				}
+			}
+		}
+
 		// Fields declared from the component's own class down to (not including) Unity's base classes.
 		static void CopyFields (object from, object to, Type type, Dictionary<Object, Object> map)
 		{

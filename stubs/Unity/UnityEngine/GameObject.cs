@@ -67,6 +67,7 @@ namespace UnityEngine
 		internal Component AddComponent (Type type, bool awake)
 		{
 			Component c = (Component)Activator.CreateInstance (type, true);
+			Cloner.EmptyCollections (c);
 			c.gameObject = this;
 			components.Add (c);
 			MonoBehaviour mb = c as MonoBehaviour;

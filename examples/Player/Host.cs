@@ -158,7 +158,7 @@ namespace Player
 					continue;
 				for (int i = 0; i < root.transform.childCount; i++) {
 					Transform screen = root.transform.GetChild (i);
-					if (!screen.gameObject.activeInHierarchy)
+					if (!Visible (screen))
 						continue;
 					List<string> items = new List<string> ();
 					Collect (screen, items);

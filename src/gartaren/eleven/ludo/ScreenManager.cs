@@ -1443,6 +1443,7 @@ public class ScreenManager : MonoBehaviour {
     	if (Application.internetReachability != NetworkReachability.NotReachable) {
 			Application.OpenURL("https://www.facebook.com/ExampleGamesPage/");
 		} else {
+			settingsScreen.SetActive(false);
 			NoInternetFound();
 		}
     }

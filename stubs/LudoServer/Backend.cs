@@ -78,7 +78,9 @@ namespace LudoServer {
 				lock (gate) {
 					clients.Add (client);
 				}
-				_ = Task.Run (() => Serve (client));
+				// A thread of its own: Serve blocks on the open connection, and on the thread pool (2 threads to start with on 2 cores) it would hold back
+				// the HTTP client's own work in the same process (the game's WWW) until the pool grows, about a second at a time.
+				new Thread (() => Serve (client)) { IsBackground = true, Name = "LudoServer client" }.Start ();
 			}
 		}
 
@@ -123,8 +125,8 @@ namespace LudoServer {
 						}
 					}
 				}
-			} catch (IOException) {
-			} catch (ObjectDisposedException) {
+			} catch (Exception) {
+				// A broken request or a connection closed under it (Stop closes them all) ends that connection only.
 			} finally {
 				lock (gate) {
 					clients.Remove (client);

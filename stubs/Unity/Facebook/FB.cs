@@ -22,6 +22,7 @@ namespace Facebook.Unity {
 
 	public static class FB {
 		static string firstName;
+		static int starts;
 
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -29,8 +30,12 @@ namespace Facebook.Unity {
 		// As on a device, initialisation completes asynchronously: at the start of the next frame.
 		public static void Init (InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null) {
 			Action done = null;
+			int start = starts;
 			done = () => {
 				Engine.BeforeFrame -= done;
+				if (start != starts) {
+					return;
+				}
 				IsInitialized = true;
 				try {
 					if (onInitComplete != null) {
@@ -41,6 +46,14 @@ namespace Facebook.Unity {
 				}
 			};
 			Engine.BeforeFrame += done;
+		}
+
+		// The SDK lives as long as the app: a new start (Engine.Reset) is not initialised or signed in, and an Init still pending is dropped.
+		internal static void Forget () {
+			starts++;
+			IsInitialized = false;
+			AccessToken.Set (null);
+			firstName = null;
 		}
 
 		public static void ActivateApp () {

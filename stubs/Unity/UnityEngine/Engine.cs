@@ -158,6 +158,7 @@ namespace UnityEngine
 			Time.timeScale = 1f;
 			Go.Clear ();
 			PlayerPrefs.Forget ();
+			Facebook.Unity.FB.Forget ();
 		}
 
 		// --- bookkeeping for the other stand-in classes ---

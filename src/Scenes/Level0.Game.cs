@@ -158,7 +158,7 @@ namespace gartaren.eleven.ludo {
 			sm.chatEmoticonsValues [i] = Sprite2D ("EmoticonShown", emoticon.transform);
 		}
 
-		// One panel a colour: toggle, roll slider (value * 6) and the piece to play.
+		// One panel a colour: toggle (its label shows ON or OFF, as NGUI's toggle shows its state), roll slider (value * 6) and the piece to play.
 		static void Cheats (Transform parent) {
 			Transform panel = Obj ("Cheats", parent).transform;
 			cheats.Team = new CheatHandler[4];
@@ -167,7 +167,9 @@ namespace gartaren.eleven.ludo {
 				CheatHandler cheat = cheats.Team [i] = Add<CheatHandler> (name, panel);
 				cheat._cheatManager = cheats;
 				cheat.Team = (GameRules.Team)i;
-				Button (name + "Toggle", cheat.transform, cheat.OnToggle);
+				UIButton toggle = Button (name + "Toggle", cheat.transform, cheat.OnToggle);
+				UILabel state = Label (name + "State", toggle.transform, "OFF");
+				toggle.onClick.Add (new EventDelegate (() => state.text = cheat.IsCheatOn () ? "ON" : "OFF"));
 				cheat.rollSlider = Add<UISlider> (name + "Roll", cheat.transform);
 				cheat.rollSlider.gameObject.AddComponent<BoxCollider> ();
 				cheat.rollSlider.value = 1f;

@@ -716,16 +716,16 @@ namespace gartaren.eleven.ludo
 			if (_gameManager.IsBlueTurn ()) {
 				_gameManager.blueHouses++;
 				pieceTrans.parent = _board.regionHomes [0];
-				_board.regionHomeGrids [1].enabled = true;
-				_board.teamScores [1].text = string.Empty + _gameManager.blueHouses;
+				_board.regionHomeGrids [0].enabled = true;
+				_board.teamScores [0].text = string.Empty + _gameManager.blueHouses;
 				if (_gameManager.blueHouses == 4) {
 					_gameManager.OnWin (GameRules.Team.Blue);
 				}
 			} else if (_gameManager.IsRedTurn ()) {
 				_gameManager.redHouses++;
 				pieceTrans.parent = _board.regionHomes [1];
-				_board.regionHomeGrids [0].enabled = true;
-				_board.teamScores [0].text = string.Empty + _gameManager.redHouses;
+				_board.regionHomeGrids [1].enabled = true;
+				_board.teamScores [1].text = string.Empty + _gameManager.redHouses;
 				if (_gameManager.redHouses == 4) {
 					_gameManager.OnWin (GameRules.Team.Red);
 				}
@@ -1411,6 +1411,7 @@ namespace gartaren.eleven.ludo
 					if (_gameManager.playerPieces [i].piecePlayableIndicator.activeInHierarchy) {
 						unplayableCounter++;
 						playableCounter--;
+						isAnyMovablePiece = playableCounter > 0;
 						_gameManager.playerPieces [i].wasInABlockade = false;
 						_gameManager.playerPieces [i].SetUnplayablePiece ();
 					}

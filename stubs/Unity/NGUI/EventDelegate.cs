@@ -65,19 +65,6 @@ public class EventDelegate
 				del.Execute ();
 	}
 
-	public static EventDelegate Add (List<EventDelegate> list, Callback callback)
-	{
-		EventDelegate del = new EventDelegate (callback);
-		list.Add (del);
-		return del;
-	}
-
-	public static void Set (List<EventDelegate> list, Callback callback)
-	{
-		list.Clear ();
-		Add (list, callback);
-	}
-
 	// The same action for a copied hierarchy: a target inside it becomes the copy's.
 	internal EventDelegate CopyFor (Dictionary<UnityEngine.Object, UnityEngine.Object> map)
 	{

@@ -22,8 +22,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
-		public bool mute;
 		bool playing;
 
 		public bool isPlaying {

@@ -2,7 +2,6 @@
 // The file is PARCHISI_PREFS (default parchisi.prefs.json in the current directory), read on first use, written on every change.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 
@@ -22,7 +21,7 @@ namespace UnityEngine
 			values = null;
 		}
 
-		// Strings are JSON strings, ints JSON integers, floats JSON numbers with a point.
+		// Strings are JSON strings, ints JSON integers.
 		static Dictionary<string, object> Values {
 			get {
 				if (values != null)
@@ -33,10 +32,8 @@ namespace UnityEngine
 						foreach (JsonProperty p in doc.RootElement.EnumerateObject ()) {
 							if (p.Value.ValueKind == JsonValueKind.String)
 								values [p.Name] = p.Value.GetString ();
-							else if (p.Value.ValueKind == JsonValueKind.Number && p.Value.TryGetInt32 (out int i) && !p.Value.GetRawText ().Contains ('.'))
-								values [p.Name] = i;
 							else if (p.Value.ValueKind == JsonValueKind.Number)
-								values [p.Name] = p.Value.GetSingle ();
+								values [p.Name] = p.Value.GetInt32 ();
 						}
 					}
 				}
@@ -47,56 +44,15 @@ namespace UnityEngine
 		static void Set (string key, object value)
 		{
 			Values [key] = value;
-			Save ();
-		}
-
-		public static void Save ()
-		{
-			if (values == null)
-				return;
-			using (MemoryStream stream = new MemoryStream ()) {
-				using (Utf8JsonWriter w = new Utf8JsonWriter (stream, new JsonWriterOptions { Indented = true })) {
-					w.WriteStartObject ();
-					foreach (KeyValuePair<string, object> kv in values) {
-						if (kv.Value is string)
-							w.WriteString (kv.Key, (string)kv.Value);
-						else if (kv.Value is int)
-							w.WriteNumber (kv.Key, (int)kv.Value);
-						else {
-							w.WritePropertyName (kv.Key);
-							string f = ((float)kv.Value).ToString ("R", CultureInfo.InvariantCulture);
-							w.WriteRawValue (f.Contains ('.') || f.Contains ('E') ? f : f + ".0");
-						}
-					}
-					w.WriteEndObject ();
-				}
-				string path = Path.GetFullPath (FilePath);
-				string temp = path + ".tmp";
-				File.WriteAllBytes (temp, stream.ToArray ());
-				File.Move (temp, path, true);
-			}
-		}
-
-		public static bool HasKey (string key)
-		{
-			return Values.ContainsKey (key);
-		}
-
-		public static void DeleteAll ()
-		{
-			Values.Clear ();
-			Save ();
+			string path = Path.GetFullPath (FilePath);
+			File.WriteAllText (path + ".tmp", JsonSerializer.Serialize (values, new JsonSerializerOptions { WriteIndented = true }));
+			File.Move (path + ".tmp", path, true);
 		}
 
 		public static string GetString (string key)
 		{
-			return GetString (key, "");
-		}
-
-		public static string GetString (string key, string defaultValue)
-		{
 			object v;
-			return Values.TryGetValue (key, out v) && v is string ? (string)v : defaultValue;
+			return Values.TryGetValue (key, out v) && v is string ? (string)v : "";
 		}
 
 		public static void SetString (string key, string value)
@@ -106,32 +62,11 @@ namespace UnityEngine
 
 		public static int GetInt (string key)
 		{
-			return GetInt (key, 0);
-		}
-
-		public static int GetInt (string key, int defaultValue)
-		{
 			object v;
-			return Values.TryGetValue (key, out v) && v is int ? (int)v : defaultValue;
+			return Values.TryGetValue (key, out v) && v is int ? (int)v : 0;
 		}
 
 		public static void SetInt (string key, int value)
-		{
-			Set (key, value);
-		}
-
-		public static float GetFloat (string key)
-		{
-			return GetFloat (key, 0f);
-		}
-
-		public static float GetFloat (string key, float defaultValue)
-		{
-			object v;
-			return Values.TryGetValue (key, out v) && v is float ? (float)v : defaultValue;
-		}
-
-		public static void SetFloat (string key, float value)
 		{
 			Set (key, value);
 		}

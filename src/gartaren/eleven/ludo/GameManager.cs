@@ -2173,9 +2173,10 @@ namespace gartaren.eleven.ludo
 
 			if (position >= 0) {
 				pm.SetIndex (position);
+				pm.PieceStatus = PieceStatus.Awake;
 				TileManager tm = _board.tiles [moves [position]];
 				pm.currentTileParent = tm;
-				pm.transform.parent = tm.transform;
+				pm.transform.parent = tm.tileContentParent;
 				pm.transform.localPosition = Vector3.zero;
 				if (tm.tileProperty == TileStatus.Empty) {
 					pm.piecePartOne.depth = tm.depthOne;

@@ -1,7 +1,5 @@
 // Jobs 2, 8 (the backend's random players), 17 and 18 against the backend stand-in (stubs/LudoServer) started in this process.
 using System;
-using System.Diagnostics;
-using System.Threading;
 using gartaren.eleven.ludo;
 using LudoServer;
 using UnityEngine;
@@ -35,21 +33,10 @@ namespace ParchisiLive.Tests
 			}
 		}
 
-		// The game runs on while the backend's replies come in real time (10 s at most).
-		static void Until (Device device, Func<bool> done)
-		{
-			Stopwatch clock = Stopwatch.StartNew ();
-			while (!done ()) {
-				Assert.True (clock.Elapsed.TotalSeconds < 10, "timed out; log:\n" + device.Log + "\nscreen:\n" + device.Show ());
-				device.Do ("wait 0.05");
-				Thread.Sleep (5);
-			}
-		}
-
 		static Device GuestLogin (string name, int photo)
 		{
 			Device device = new Device ().Do ("wait 0.5", "tap GuestButton", "wait 0.5", "tap Photo" + photo, "type NameInput " + name, "tap ConfirmProfile");
-			Until (device, () => device.Log.ToString ().Contains ("Posted : Registered"));
+			device.Until (() => device.Log.ToString ().Contains ("Posted : Registered"));
 			return device;
 		}
 
@@ -66,7 +53,7 @@ namespace ParchisiLive.Tests
 				ben.Do ("tap Online", "wait 1", "tap VersusPlay", "wait 1", "tap RoomButton", "wait 15.5");
 				Assert.StartsWith ("[FindingMatchScreen] FINDING PLAYERS", ben.Show ());
 				DatabaseManager database = ben.Get<DatabaseManager> ("DatabaseManager");
-				Until (ben, () => database.fakePlayerID != null && database.fakePlayerID.Length > 0);
+				ben.Until (() => database.fakePlayerID != null && database.fakePlayerID.Length > 0);
 				Assert.Equal (new[] { anaId }, database.fakePlayerID);
 				Assert.Equal (new[] { "Ana" }, database.fakePlayerNames);
 				Assert.Equal (new[] { "Guest" }, database.fakePlayerModes);
@@ -81,13 +68,13 @@ namespace ParchisiLive.Tests
 			using (new Server ("1.1")) {
 				Device device = new Device ();
 				DatabaseManager database = device.Get<DatabaseManager> ("DatabaseManager");
-				Until (device, () => database.ServerCode == "1.1");
+				device.Until (() => database.ServerCode == "1.1");
 				device.Do ("wait 1");
 				Assert.DoesNotContain ("UpdateAppScreen", device.Show ());
 			}
 			using (new Server ("1.2")) {
 				Device device = new Device ();
-				Until (device, () => device.Show ().Contains ("[UpdateAppScreen] A NEW VERSION IS AVAILABLE | <UpdateNow> | <UpdateLater>"));
+				device.Until (() => device.Show ().Contains ("[UpdateAppScreen] A NEW VERSION IS AVAILABLE | <UpdateNow> | <UpdateLater>"));
 				device.Do ("tap UpdateNow");
 				Assert.Contains ("OpenURL: https://play.google.com/store/apps/details?id=ludo.star.king", device.Log.ToString ());
 				device.Do ("tap UpdateLater", "wait 1");
@@ -100,7 +87,7 @@ namespace ParchisiLive.Tests
 		{
 			using (new Server ("1.1")) {
 				Device device = GuestLogin ("Ana", 3);
-				Until (device, () => device.Show ().Contains ("<AdPhoto>"));
+				device.Until (() => device.Show ().Contains ("<AdPhoto>"));
 				UI2DSprite photo = device.Get<UI2DSprite> ("AdPhoto");
 				Assert.Equal ("http://www.ludo-games.example/games/Ultimate_Ludo/ad.png", photo.sprite2D.texture.name);
 				Assert.Equal (64, photo.sprite2D.texture.width);
@@ -119,7 +106,7 @@ namespace ParchisiLive.Tests
 		{
 			using (new Server ("1.2", down: true)) {
 				Device device = new Device ().Do ("wait 0.5", "tap GuestButton", "wait 0.5", "tap Photo3", "type NameInput Ana", "tap ConfirmProfile");
-				Until (device, () => device.Log.ToString ().Split ("www : Cannot connect to destination host").Length > 4);
+				device.Until (() => device.Log.ToString ().Split ("www : Cannot connect to destination host").Length > 4);
 				device.Do ("wait 1");
 				Assert.Equal ("[MenuScreen] Ana | LEVEL 1 | 1,000 | <EditProfile> | <SinglePlayer> | <Online> | <PassAndPlay> | <PlayWithFriends> | <Settings> | <Share> | <VideoReward>", device.Show ());
 				Assert.Equal ("Guest", PlayerPrefs.GetString ("Login"));

@@ -1,5 +1,7 @@
 // A device for the tests: the Player's host in this process, with its own prefs file, driven by the Player's commands.
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.IO;
 using System.Text;
 using Player;
@@ -28,6 +30,17 @@ namespace ParchisiLive.Tests
 			foreach (string command in commands)
 				Host.Do (command);
 			return this;
+		}
+
+		// The game runs on while replies come in real time (10 s at most).
+		public void Until (Func<bool> done)
+		{
+			Stopwatch clock = Stopwatch.StartNew ();
+			while (!done ()) {
+				Assert.True (clock.Elapsed.TotalSeconds < 10, "timed out; log:\n" + Log + "\nscreen:\n" + Show ());
+				Do ("wait 0.05");
+				Thread.Sleep (5);
+			}
 		}
 
 		public string Show ()

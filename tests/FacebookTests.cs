@@ -1,9 +1,7 @@
 // Job 4: Facebook login through the sign-in stand-in (PARCHISI_FB_ACCOUNT), registered with the backend stand-in started in this process; Share.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using LudoServer;
 using UnityEngine;
 using Xunit;
@@ -36,17 +34,6 @@ namespace ParchisiLive.Tests
 			}
 		}
 
-		// The game runs on while the backend's replies come in real time (10 s at most).
-		static void Until (Device device, Func<bool> done)
-		{
-			Stopwatch clock = Stopwatch.StartNew ();
-			while (!done ()) {
-				Assert.True (clock.Elapsed.TotalSeconds < 10, "timed out; log:\n" + device.Log + "\nscreen:\n" + device.Show ());
-				device.Do ("wait 0.05");
-				Thread.Sleep (5);
-			}
-		}
-
 		[Fact]
 		public void FacebookLoginShowsTheAccountOnTheMenuRegistersItAndIsKeptForTheNextStart ()
 		{
@@ -55,7 +42,7 @@ namespace ParchisiLive.Tests
 				Assert.Contains ("Facebook login: Ana (1001)", device.Log.ToString ());
 				Assert.Contains ("www : Cannot resolve destination host", device.Log.ToString ());	// the picture from graph.facebook.com
 				Assert.StartsWith ("[MenuScreen] Ana | LEVEL 1 | 1,000 |", device.Show ());
-				Until (device, () => device.Log.ToString ().Contains ("Posted : Registered"));
+				device.Until (() => device.Log.ToString ().Contains ("Posted : Registered"));
 				Assert.Contains ("Registering : Ana 1001 Facebook 0 0 0 1000 1000", device.Log.ToString ());
 				using (HttpClient http = new HttpClient ())
 				using (HttpResponseMessage answer = http.Send (new HttpRequestMessage (HttpMethod.Get, "http://127.0.0.1:" + setting.Port + "/games/Ultimate_Ludo/DatabaseManager.php?command=GetRandomID&playerid=someone"))) {

@@ -320,8 +320,7 @@ public static class PhotonNetwork {
 	}
 
 	static RoomInfo[] ToRoomList (JsonNode rooms) {
-		return ((JsonArray)rooms).Select (r => new RoomInfo ((string)r ["name"], (int)r ["players"], (int)r ["max"], (bool)r ["open"],
-			ToHashtable (r ["props"]))).ToArray ();
+		return ((JsonArray)rooms).Select (r => new RoomInfo ((string)r ["name"])).ToArray ();
 	}
 
 	// Out of the room and disconnected, at once (inRoom is false right after Disconnect()).

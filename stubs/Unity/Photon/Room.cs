@@ -1,20 +1,12 @@
 // Stand-in for Photon PUN classic's Room and RoomInfo (not the real product): the room we are in, and the lobby's list.
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-// An entry of PhotonNetwork.GetRoomList(): what the lobby shows of a visible room.
+// An entry of PhotonNetwork.GetRoomList(): a visible room of the lobby (the game only counts them).
 public class RoomInfo {
 	public string Name { get; }
-	public int PlayerCount { get; }
-	public int MaxPlayers { get; }
-	public bool IsOpen { get; }
-	public Hashtable CustomProperties { get; }
 
-	internal RoomInfo (string name, int playerCount, int maxPlayers, bool open, Hashtable props) {
+	internal RoomInfo (string name) {
 		Name = name;
-		PlayerCount = playerCount;
-		MaxPlayers = maxPlayers;
-		IsOpen = open;
-		CustomProperties = props;
 	}
 }
 

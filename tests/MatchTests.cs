@@ -160,6 +160,13 @@ namespace ParchisiLive.Tests
 				if (!PlayerStep (device, new[] { colour }))
 					device.Do ("wait 0.3");
 			}
+			// Each move's PostMove logs its start (green) and its end (yellow) in the GameScreen's log.
+			Transform log = Host.Find ("GameScreen/Log").transform;
+			foreach (var (row, text, color) in new[] { (0, "Started", Color.green), (1, "Finished", Color.yellow) }) {
+				LogHandler handler = log.GetChild (row).GetComponent<LogHandler> ();
+				Assert.Equal ((text + " executing PostMove Logic", color), (handler.playerRoll.text, handler.playerTeamColor.color));
+			}
+			Assert.Contains ("Finished executing PostMove Logic", device.Show ());
 			device.Do ("back", "wait 1");
 			Assert.True (Screen ("PauseScreen"), device.Show ());
 			device.Do ("tap Resume", "wait 1");

@@ -250,7 +250,7 @@ namespace ParchisiLive.Tests
 		}
 
 		[Fact]
-		public void TheRewardSettingsRotationAndLogComponentsPlay ()
+		public void TheRewardSettingsAndRotationComponentsPlay ()
 		{
 			Device device = LoggedIn ("Ana", 3).Do ("tap VideoReward");
 			RewardAnimation reward = device.Get<RewardAnimation> ("RewardScreen");
@@ -277,15 +277,6 @@ namespace ParchisiLive.Tests
 				Near (new Vector3 (0f, 250f - 100f * i, 0f), settings.GetChild (i).localPosition);
 			device.Do ("back", "wait 1");
 			Assert.Equal (0f, settings.GetComponent<UI2DSprite> ().alpha);
-
-			GameObject prefab = device.Get<BoardManager> ("BoardManager").logPrefab;
-			LogHandler row = NGUITools.AddChild (device.Get<BoardManager> ("BoardManager").gameObject, prefab).GetComponent<LogHandler> ();
-			row.SetLogValues (Color.green, "Blue rolled 5 + 3");
-			Assert.Same (row.transform, row.playerRoll.transform.parent);
-			Assert.Same (row.transform, row.playerTeamColor.transform.parent);
-			Assert.Equal ("Blue rolled 5 + 3", row.playerRoll.text);
-			Assert.Equal (Color.green, row.playerTeamColor.color);
-			Assert.Equal (string.Empty, prefab.GetComponent<LogHandler> ().playerRoll.text);
 		}
 
 		static void Near (Vector3 expected, Vector3 actual)

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		static readonly Dictionary<int, Action> levels = new Dictionary<int, Action> ();
 		static readonly List<GameObject> roots = new List<GameObject> ();
-		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour> ();
+		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour> ();
 		static readonly List<Coroutine> coroutines = new List<Coroutine> ();
 		static readonly List<Object> pendingDestroy = new List<Object> ();
 		static int pendingLevel = -1;

@@ -58,6 +58,12 @@ namespace UnityEngine
 			Engine.Destroy (obj);
 		}
 
+		// The first live behaviour of that type on an active object.
+		public static T FindObjectOfType<T> () where T : Object
+		{
+			return (T)(object)Engine.behaviours.Find (b => b is T && !b.destroyed && b.gameObject.activeInHierarchy);
+		}
+
 		// A deep copy of the object's hierarchy, named name + "(Clone)", a root of the scene.
 		public static Object Instantiate (Object original)
 		{

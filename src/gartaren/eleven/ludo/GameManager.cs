@@ -1809,6 +1809,9 @@ namespace gartaren.eleven.ludo
 
 		#region Logging method
 		public static void PrintLog(string message, Color color) {
+			BoardManager board = FindObjectOfType<BoardManager> ();
+			NGUITools.AddChild (board.logParent, board.logPrefab).GetComponent<LogHandler> ().SetLogValues (color, message);
+			board.logParentGrid.enabled = true;
 		}
 		#endregion
 		#region Fake Multiplayer Setup

@@ -657,9 +657,12 @@ namespace ParchisiLive.Tests
 		public void AWrongOrUntouchedRoomCodeGivesTheRoomFailedDialog ()
 		{
 			Device here = Here ("Ana");
-			// The untouched "ROOM CODE", then a code no room has; the dialog's button or the back key: the private room screen.
-			foreach (var (typing, leave) in new[] { ("show", "tap RoomFailedOk"), ("type RoomCode 1234", "back") }) {
-				Steps (here, "tap PlayWithFriends", "tap JoinRoom", typing, "tap JoinButton");
+			// The untouched "ROOM CODE", a code typed then cleared (the label shows "ROOM CODE" again), then a code no room has;
+			// the dialog's button or the back key: the private room screen.
+			foreach (var (typing, leave) in new[] { (new[] { "show" }, "tap RoomFailedOk"), (new[] { "type RoomCode 12", "type RoomCode" }, "tap RoomFailedOk"), (new[] { "type RoomCode 1234" }, "back") }) {
+				Steps (here, "tap PlayWithFriends", "tap JoinRoom");
+				Steps (here, typing);
+				Steps (here, "tap JoinButton");
 				Assert.True (Live (Patience * speed, () => here.Show ().Contains ("[RoomFailedScreen]")), here.Show ());
 				Assert.Contains ("[RoomFailedScreen] ROOM NOT FOUND | <RoomFailedOk>", here.Show ());
 				Assert.False (PhotonNetwork.inRoom);

@@ -24,18 +24,32 @@ public class UIButton : MonoBehaviour
 	}
 }
 
-// The typed value is shown in the label.
+// The typed value is shown in the label; while it is empty, the label shows its default text.
 public class UIInput : MonoBehaviour
 {
 	public UILabel label;
 	[SerializeField] string mValue = "";
+	string mDefaultText;
+
+	void Start ()
+	{
+		Init ();
+	}
+
+	// The default text is what the label showed when the input started.
+	void Init ()
+	{
+		if (mDefaultText == null && label != null)
+			mDefaultText = label.text;
+	}
 
 	public string value {
 		get { return mValue; }
 		set {
+			Init ();
 			mValue = value ?? "";
 			if (label != null)
-				label.text = mValue;
+				label.text = mValue == "" ? mDefaultText : mValue;
 		}
 	}
 }

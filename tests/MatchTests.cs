@@ -77,7 +77,7 @@ namespace ParchisiLive.Tests
 		internal static readonly List<string> Rolled = new List<string> ();
 
 		// One step of the player's own hand for the colour to move: the pop-up's die, else its roll button, else a playable piece.
-		// (What answers is looked up on the scene's objects; the tap goes by name, as the player's does.)
+		// (What answers is looked up on the scene's objects; `show` lists it, and the tap goes by name, as the player's does.)
 		internal static bool PlayerStep (Device device, IEnumerable<string> colours)
 		{
 			BoardManager board = Manager<BoardManager> ("BoardManager");
@@ -86,6 +86,7 @@ namespace ParchisiLive.Tests
 				if (piece.pieceMovesObject.activeInHierarchy) {
 					foreach (UI2DSprite roll in new[] { piece.pieceMoveRoll1, piece.pieceMoveRoll2 }) {
 						if (Answers (roll)) {
+							Assert.Contains ("<" + roll.name + "> " + roll.sprite2D.name, device.Show ());
 							device.Do ("tap " + PieceName (piece) + "/Moves/" + roll.name);
 							return true;
 						}
@@ -101,6 +102,7 @@ namespace ParchisiLive.Tests
 			}
 			foreach (PieceManager piece in pieces) {
 				if (piece.piecePlayableIndicator.activeInHierarchy && Answers (piece)) {
+					Assert.Contains ("<" + PieceName (piece) + "> " + piece.Team, device.Show ());
 					device.Do ("tap " + PieceName (piece));
 					return true;
 				}
@@ -243,6 +245,8 @@ namespace ParchisiLive.Tests
 				new[] { "CheatGreenState", "CheatGreenRollValue", "CheatGreenPieceValue", "CheatBlueState", "CheatBlueRollValue" }.Select (Text));
 			device.Do ("tap CheatBluePiece3");
 			Assert.Equal ("3", Text ("CheatBluePieceValue"));
+			Assert.Contains ("<CheatBlueToggle> | ON | 1 |", device.Show ());
+			Assert.Contains ("<CheatGreenToggle> | ON | 5 |", device.Show ());
 
 			device.Do ("tap RollBlue", "wait 2");
 			Assert.Equal ((1, 1), (GameRules.diceValuex1, GameRules.diceValuex2));

@@ -68,7 +68,7 @@ namespace ParchisiLive.Tests
 		{
 			Remote remote = new Remote (Path.Combine (Path.GetTempPath (), "parchisi-" + Guid.NewGuid () + ".prefs.json"));
 			remotes.Add (remote);
-			remote.Do ("wait 1", "tap GuestButton", "tap Photo7", "type NameInput " + name, "tap ConfirmProfile");
+			remote.Do ("wait 1", "tap GuestButton", "tap Photo7", "type NameInput " + name, "tap ConfirmProfile", "wait 1");
 			Assert.True (Live (30f * speed, () => remote.Log.Contains ("Posted : Registered")), "the Player did not start:\n" + remote.Log);
 			return remote;
 		}

@@ -168,20 +168,28 @@ namespace Player
 			return sb.ToString ().TrimEnd ();
 		}
 
-		// Board tiles (named by their number) are left out: their numbers are the board, not the screen's text.
-		static void Collect (Transform t, List<string> items)
+		// Board tiles (named by their number) show only their pieces: their numbers are the board, not the screen's text.
+		// A piece that answers a tap is listed by the path `tap` takes and its colour, its pop-up's dice with the roll they show.
+		static void Collect (Transform t, List<string> items, bool tile = false)
 		{
-			if (!Visible (t) || int.TryParse (t.name, out int tile))
+			if (!Visible (t))
 				return;
+			PieceManager piece = t.GetComponent<PieceManager> ();
+			PieceManager popUp = t.parent != null && t.parent.parent != null ? t.parent.parent.GetComponent<PieceManager> () : null;
+			tile = piece == null && (tile || int.TryParse (t.name, out _));
 			UILabel label = t.GetComponent<UILabel> ();
-			if (label != null && !string.IsNullOrEmpty (label.text) && !items.Contains (label.text.Replace ("\n", " ")))
+			if (!tile && label != null && !string.IsNullOrEmpty (label.text))
 				items.Add (label.text.Replace ("\n", " "));
-			if (Tappable (t.gameObject) && !items.Contains ("<" + t.name + ">"))
+			if (piece != null && Tappable (t.gameObject))
+				items.Add ("<" + t.parent.parent.name + "/" + t.parent.name + "/" + t.name + "> " + piece.Team);
+			else if (popUp != null && Tappable (t.gameObject))
+				items.Add ("<" + t.name + "> " + t.GetComponent<UI2DSprite> ().sprite2D.name);
+			else if (!tile && Tappable (t.gameObject) && !items.Contains ("<" + t.name + ">"))
 				items.Add ("<" + t.name + ">");
 			if (t.GetComponent<UIInput> () != null)
 				items.Add ("{" + t.name + "}");
 			for (int i = 0; i < t.childCount; i++)
-				Collect (t.GetChild (i), items);
+				Collect (t.GetChild (i), items, tile);
 		}
 	}
 }

@@ -87,7 +87,8 @@ namespace LudoServer {
 		static void Handle (HttpListenerContext context) {
 			HttpListenerRequest request = context.Request;
 			NameValueCollection args = HttpUtility.ParseQueryString (request.Url.Query);
-			if (request.HttpMethod == "POST" && request.ContentType != null && request.ContentType.StartsWith ("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase)) {
+			// The game posts only url-encoded forms (WWWForm).
+			if (request.HasEntityBody) {
 				using (var body = new StreamReader (request.InputStream, Encoding.UTF8)) {
 					NameValueCollection form = HttpUtility.ParseQueryString (body.ReadToEnd ());
 					foreach (string key in form) {
@@ -119,9 +120,7 @@ namespace LudoServer {
 			byte[] answer = text == null ? AdPng : Encoding.UTF8.GetBytes (text);
 			context.Response.StatusCode = status;
 			context.Response.ContentType = type;
-			context.Response.ContentLength64 = answer.Length;
-			context.Response.OutputStream.Write (answer);
-			context.Response.Close ();
+			context.Response.Close (answer, false);
 		}
 
 		static string Register (NameValueCollection args, out int status) {

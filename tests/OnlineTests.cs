@@ -34,6 +34,9 @@ namespace ParchisiLive.Tests
 		public OnlineTests ()
 		{
 			speed = 8f;
+			// xunit's test thread and the test host's message loop hold two of the pool's threads for good, which on a
+			// two-core machine leaves the backend and the Players' output waiting for the pool to grow (half a second a time).
+			ThreadPool.SetMinThreads (16, 16);
 			oldPhoton = Environment.GetEnvironmentVariable ("PARCHISI_PHOTON");
 			oldHosts = Environment.GetEnvironmentVariable ("PARCHISI_HOSTS");
 			int photonPort = PhotonServer.Relay.Start (0);
@@ -136,19 +139,19 @@ namespace ParchisiLive.Tests
 				get { lock (log) return log.ToString (); }
 			}
 
+			// The commands in one write: the Player takes them one after another, with no frames between them but those due.
 			public Remote Do (params string[] commands)
 			{
-				foreach (string command in commands)
-					process.StandardInput.WriteLine (command);
+				process.StandardInput.Write (string.Concat (commands.Select (command => command + "\n")));
 				process.StandardInput.Flush ();
 				return this;
 			}
 
-			// The screens it shows now (what `show` prints), while this process's frames run on.
-			public string Show ()
+			// The screens it shows now (what `show` prints), after the commands given, while this process's frames run on.
+			public string Show (params string[] before)
 			{
 				string mark = "mark" + (++marks);
-				Do ("show", mark);
+				Do (before.Concat (new[] { "show", mark }).ToArray ());
 				Assert.True (Live (Patience * speed, () => Log.Contains ("> " + mark + "\n")), "the Player does not answer:\n" + Log);
 				string text = Log;
 				int end = text.IndexOf ("> " + mark + "\n");
@@ -540,10 +543,11 @@ namespace ParchisiLive.Tests
 					remote.Do ("tap RollBlue");
 			}
 			Assert.Contains ("[DisconnectScreen] TIMED OUT | <DisconnectMenu>", here.Show ());
-			// The first two missed turns were played on (the turn passed on both devices), the third put the player out.
-			Assert.Equal (2, System.Text.RegularExpressions.Regex.Matches (remote.Log, "Recieved Turn OnPostMove: Green .*causeOfDC : True").Count);
 			Assert.Equal (1, PlayerPrefs.GetInt ("Loses"));
 			Assert.Contains ("OPPONENT DISCONNECTED. YOU WON 200 COINS", remote.ShowUntil (s => s.Contains ("[GameOverScreen]")));
+			// The first two missed turns were played on (the turn passed on both devices), the third put the player out;
+			// the remote logged them before the leave that ended its match.
+			Assert.Equal (2, System.Text.RegularExpressions.Regex.Matches (remote.Log, "Recieved Turn OnPostMove: Green .*causeOfDC : True").Count);
 		}
 
 		[Fact]
@@ -626,8 +630,7 @@ namespace ParchisiLive.Tests
 			Device here = Here ("Ana");
 			remote.Do ("tap PlayWithFriends", "wait 0.5", "tap CreateRoom", "wait 0.5");
 			Assert.Contains ("[VersusScreen] <Versus2> | <Versus3> | <Versus4> | <VersusPlay> | CREATE | <VersusBack>", remote.ShowUntil (s => s.Contains ("CREATE")));
-			remote.Do ("tap VersusPlay");
-			Assert.Contains ("[WaitingForFriendScreen] CREATING ROOM", remote.Show ());
+			Assert.Contains ("[WaitingForFriendScreen] CREATING ROOM", remote.Show ("tap VersusPlay"));
 			string created = remote.ShowUntil (s => s.Contains ("ROOM CODE: "));
 			string code = created.Substring (created.IndexOf ("ROOM CODE: ") + "ROOM CODE: ".Length, 4);
 			Assert.Contains ("[PrivateCreateRoomScreen] ROOM CODE: " + code + " | <ShareCode> | <StartRoom>", created);

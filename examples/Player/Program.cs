@@ -47,7 +47,8 @@ namespace Player
 				} else if (lines.IsCompleted) {
 					break;
 				}
-				while (!Engine.Paused && gameTime + Engine.FrameStep <= clock.Elapsed.TotalSeconds * speed) {
+				// Lines that came together run one after another: the frames that fell due meanwhile (a slow command) wait.
+				while (!Engine.Paused && (gameTime < waitUntil || lines.Count == 0) && gameTime + Engine.FrameStep <= clock.Elapsed.TotalSeconds * speed) {
 					Engine.Frame ();
 					gameTime += Engine.FrameStep;
 				}

@@ -139,7 +139,7 @@ namespace ParchisiLive.Tests
 				get { lock (log) return log.ToString (); }
 			}
 
-			// The commands in one write: the Player takes them one after another, with no frames between them but those due.
+			// The commands in one write, so the Player runs them one after another (a tap with its own frame) before frames fall due.
 			public Remote Do (params string[] commands)
 			{
 				process.StandardInput.Write (string.Concat (commands.Select (command => command + "\n")));

@@ -70,7 +70,7 @@ public class DatabaseManager : MonoBehaviour {
 
     public void GetRandomPlayers(string ID) {
         Debug.Log("Getting random players");
-        string url = "http://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php?command=GetRandomID&playerid=" + ID;
+        string url = "https://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php?command=GetRandomID&playerid=" + ID;
         myWC.GET(url, WcRespRanCallback);
     }
 
@@ -105,7 +105,7 @@ public class DatabaseManager : MonoBehaviour {
     }
 
     public void RegisterPlayer(string ID,string name,string mode,int photoID,int wins,int loses,int gold,int exp) {
-        string url = "http://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php";
+        string url = "https://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php";
         Debug.Log("Registering : " + name + " " + ID + " " + mode + " " + photoID + " " + wins + " " + loses + " " + gold + " " + exp);
         WWWForm form = new WWWForm();
         form.AddField("command", "RegisterID");

@@ -59,6 +59,9 @@ namespace ParchisiLive.Tests
 				Assert.Equal (new[] { "Guest" }, database.fakePlayerModes);
 				Assert.Equal (new[] { 3 }, database.fakePlayerPhotoID);
 				Assert.Equal (new[] { 1 }, database.fakePlayerLevels);
+				// The player's id and stats go to the backend over HTTPS only.
+				Assert.Contains ("https://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php", WWW.Asked);
+				Assert.DoesNotContain (WWW.Asked, url => url.StartsWith ("http://www.ludo-games.example/games/Ultimate_Ludo/DatabaseManager.php"));
 			}
 		}
 

@@ -28,6 +28,9 @@ namespace UnityEngine
 		const string DefaultHosts = "www.ludo-games.example=127.0.0.1:5080,ludo-games.example=127.0.0.1:5080";
 		static readonly HttpClient client = new HttpClient (new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds (30) };
 
+		// Every address the game has asked for, in order, as a device's network log would show them.
+		public static readonly List<string> Asked = new List<string> ();
+
 		readonly string url;
 		volatile bool done;
 		string errorText;
@@ -41,6 +44,7 @@ namespace UnityEngine
 		public WWW (string url, WWWForm form)
 		{
 			this.url = url;
+			Asked.Add (url);
 			string target = MapUrl (url);
 			if (target == null) {
 				errorText = "Cannot resolve destination host";

@@ -24,7 +24,7 @@ public class MovesHandler : MonoBehaviour
 
 		TextAsset txt = Resources.Load ("blueMoves") as TextAsset;
 		string text = txt.text;
-		string[] strArray = text.Split ('\n');   
+		string[] strArray = text.Split (new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);   
 		int size = strArray.Length;
 
 		for (int i = 0; i < size; i++) {
@@ -33,7 +33,7 @@ public class MovesHandler : MonoBehaviour
 
 		txt = Resources.Load ("redMoves") as TextAsset;
 		text = txt.text;
-		strArray = text.Split ('\n');   
+		strArray = text.Split (new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);   
 		size = strArray.Length;
 
 		for (int i = 0; i < size; i++) {
@@ -42,7 +42,7 @@ public class MovesHandler : MonoBehaviour
 
 		txt = Resources.Load ("greenMoves") as TextAsset;
 		text = txt.text;
-		strArray = text.Split ('\n');   
+		strArray = text.Split (new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);   
 		size = strArray.Length;
 
 		for (int i = 0; i < size; i++) {
@@ -51,7 +51,7 @@ public class MovesHandler : MonoBehaviour
 
 		txt = Resources.Load ("yellowMoves") as TextAsset;
 		text = txt.text;
-		strArray = text.Split ('\n');   
+		strArray = text.Split (new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);   
 		size = strArray.Length;
 
 		for (int i = 0; i < size; i++) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Assets.SimpleAndroidNotifications;
 using gartaren.eleven.ludo;
 using Xunit;
@@ -18,6 +19,16 @@ namespace ParchisiLive.Tests
 			}
 			Assert.Equal (new[] { 44, 60, 75, 11 }, new[] { moves.blueMoves [0], moves.redMoves [0], moves.greenMoves [0], moves.yellowMoves [0] });
 			Assert.Equal (39, moves.blueMoves [70]);
+
+			// A path saved with Windows line ends, blank lines and a line end at its end reads the same.
+			List<int> blue = new List<int> (moves.blueMoves);
+			string file = Path.Combine (AppContext.BaseDirectory, "Resources", "blueMoves.txt"), text = File.ReadAllText (file);
+			try {
+				File.WriteAllText (file, text.Replace ("\n", "\r\n\r\n") + "\r\n");
+				Assert.Equal (blue, new Device ().Get<MovesHandler> ("MovesHandler").blueMoves);
+			} finally {
+				File.WriteAllText (file, text);
+			}
 		}
 
 		[Fact]

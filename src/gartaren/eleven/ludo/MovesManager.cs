@@ -49,6 +49,7 @@ namespace gartaren.eleven.ludo
 
 		private int playableCounter;
 		private int unplayableCounter;
+		private Coroutine performMoves;
 
 		public void CalculateMoves (int currentIndex, GameObject pieceObject, Transform pieceTrans,
 		                            PieceManager pieceManager, bool isLocal, OnQueueJobComplete callback)
@@ -83,7 +84,7 @@ namespace gartaren.eleven.ludo
 
 				if (IsASpecialMove ())
 					GameRules.diceValue = 0;
-				StartCoroutine (PerformMoves (pieceObject, pieceTrans, moves, pieceManager, callback));
+				performMoves = StartCoroutine (PerformMoves (pieceObject, pieceTrans, moves, pieceManager, callback));
 			}
 			#endregion
 			#region No Possible Moves
@@ -391,7 +392,9 @@ namespace gartaren.eleven.ludo
 		//Stop Movement
 		public void StopPerformMoves ()
 		{
-			StopCoroutine ("PerformMoves");
+			if (performMoves != null)
+				StopCoroutine (performMoves);
+			_gameManager.isTweening = false;
 		}
 
 		//Tile Scripting

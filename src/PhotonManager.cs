@@ -405,10 +405,10 @@ public class PhotonManager : Photon.MonoBehaviour {
 	[PunRPC]
 	public void GetLatestBoard(GameRules.OnlinePlayerTag player, PhotonPlayer sender){
 		senderReference = sender;
-		StartCoroutine (WaitTillTweenEnds ());
+		StartCoroutine (WaitTillTweenEnds (sender));
 	}
 
-	IEnumerator WaitTillTweenEnds(){
+	IEnumerator WaitTillTweenEnds(PhotonPlayer sender){
 		string currentBoardString = string.Empty;
 
 		while (_gameManager.isTweening || _gameManager.isTweeningx2 || _gameManager.isWaitingForPostMove) {
@@ -470,7 +470,7 @@ public class PhotonManager : Photon.MonoBehaviour {
 
 		currentBoardString += "C" + index;
 
-		photonView.RPC ("ReturnLatestBoard", senderReference, currentBoardString);
+		photonView.RPC ("ReturnLatestBoard", sender, currentBoardString);
 	}
 
 	[PunRPC]
@@ -626,10 +626,12 @@ public class PhotonManager : Photon.MonoBehaviour {
 						_gameManager._screenManager.MoveUpPlayer (3, 2);
 					} else if (oName.Equals ("Player3")) {
 						PhotonNetwork.player.NickName = "Player2";
+						_gameManager.OnlineTag = GameRules.OnlinePlayerTag.Player2;
 						_gameManager._screenManager.RemoveFromFindingMatch (2);
 						_gameManager._screenManager.MoveUpPlayer (3, 2);
 					} else if (oName.Equals ("Player4")) {
 						PhotonNetwork.player.NickName = "Player3";
+						_gameManager.OnlineTag = GameRules.OnlinePlayerTag.Player3;
 						_gameManager._screenManager.RemoveFromFindingMatch (2);
 						_gameManager._screenManager.MoveUpPlayer (3, 2);
 					}
@@ -644,6 +646,7 @@ public class PhotonManager : Photon.MonoBehaviour {
 						_gameManager._screenManager.MoveUpPlayer (3, 2);
 					} else if (oName.Equals ("Player4")) {
 						PhotonNetwork.player.NickName = "Player3";
+						_gameManager.OnlineTag = GameRules.OnlinePlayerTag.Player3;
 						_gameManager._screenManager.RemoveFromFindingMatch (3);
 					}
 					break;

@@ -381,8 +381,10 @@ namespace gartaren.eleven.ludo
             //priority 1 - Select a piece that can kill an opponent, or is in a position to kill    
             try{  
                 for(int i = 0; i < awakeCount; i++){
-                    if(killCertain || pieceManagers[awakePieces[i]].GetIndex() > 64)
+                    if(killCertain)
                         break;
+                    if(pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue > 64)
+                        continue;
                     if(_board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileContentParent.childCount > 0 
                         && _board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileContentParent.GetChild(0).GetComponent<PieceManager>().Team != pieceManagers[i].Team
                         && _board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileProperty != GameRules.TileStatus.Safe
@@ -425,8 +427,10 @@ namespace gartaren.eleven.ludo
             bool safeCertain = false;
             try{  
                 for(int i = 0; i < awakeCount; i++){
-                    if(safeCertain || pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue > 64)
+                    if(safeCertain)
                         break;
+                    if(pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue > 64)
+                        continue;
                     if(_board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileProperty == GameRules.TileStatus.Safe 
                         && !HasBlockades(pieceManagers[awakePieces[i]].Team, pieceManagers[awakePieces[i]].GetIndex(), GameRules.diceValue, finalMoves)
                         && !HasOppnInSafeTile(pieceManagers[awakePieces[i]].Team, pieceManagers[awakePieces[i]].GetIndex(), GameRules.diceValue, finalMoves)
@@ -448,7 +452,7 @@ namespace gartaren.eleven.ludo
                 bool warnCertain = false;
                 for(int i = 0; i < awakeCount; i++){
                     for(int k = 1; k < 4; k++){
-                            if(warnCertain || pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue + k >= 72){
+                            if(warnCertain || pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue + k >= 71){
                             break;
                         }
                         if(_board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue + k]].tileContentParent.childCount > 0 

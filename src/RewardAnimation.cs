@@ -120,7 +120,7 @@ public class RewardAnimation : MonoBehaviour
         
 		int count = 0;
 		while (count < reward) {
-			count += 10;
+			count = System.Math.Min (count + 10, reward);
 			rewardLabel.text = "" + count;
 			yield return new WaitForSeconds (0.01f);
 		}

@@ -1462,7 +1462,8 @@ namespace gartaren.eleven.ludo
 				LaunchLocalMultiplayerGame (); 
 			}
 
-			CurrentTurn = PlayerTeam;
+			if (IsSingleplayer ())
+				CurrentTurn = PlayerTeam;
 			SetTurnIndicator(); //PlayerTurn indicator
 
 			//dice reseting

@@ -82,8 +82,10 @@ namespace gartaren.eleven.ludo
 				WaitForCallback = true;
 				HandleBooleanOperations (pieceManager.GetIndex ());
 
-				if (IsASpecialMove ())
+				if (IsASpecialMove ()) {
+					_gameManager.movedForSpecialRoll = true;
 					GameRules.diceValue = 0;
+				}
 				performMoves = StartCoroutine (PerformMoves (pieceObject, pieceTrans, moves, pieceManager, callback));
 			}
 			#endregion

@@ -309,15 +309,18 @@ public class ScreenManager : MonoBehaviour {
 	void DailyRewardCheck() {
 		string lastDate = PlayerPrefs.GetString("PlayDate");
 		if (lastDate == string.Empty) {
-			lastDate = System.Convert.ToString(System.DateTime.Now);
+			lastDate = System.DateTime.Now.ToString("o");
 			PlayerPrefs.SetString("PlayDate",lastDate);
 		}
 
-		System.DateTime lastDateval = System.Convert.ToDateTime(lastDate);
+		System.DateTime lastDateval;
+		//the date as kept now, else as an earlier version kept it (in the device's own format)
+		if (!System.DateTime.TryParseExact(lastDate, "o", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out lastDateval))
+			lastDateval = System.Convert.ToDateTime(lastDate);
 		System.DateTime rightNow = System.DateTime.Now;
 
 		if (rightNow.Subtract(lastDateval).Days >= 1) {
-			string newDate = System.Convert.ToString(rightNow);
+			string newDate = rightNow.ToString("o");
 			PlayerPrefs.SetString("PlayDate",newDate);
 			GiveGift();
 		}

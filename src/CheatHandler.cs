@@ -18,7 +18,7 @@ public class CheatHandler : MonoBehaviour
 
 	public void OnRollValueChange ()
 	{
-		cheatRoll = (int)(6 * rollSlider.value);
+		cheatRoll = System.Math.Max (1, (int)(6 * rollSlider.value));
 		rollValueDisplay.text = "" + cheatRoll;
 	}
 

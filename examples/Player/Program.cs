@@ -36,7 +36,7 @@ namespace Player
 					Thread.Sleep (1);
 				} else if (lines.TryTake (out string command, 5)) {
 					Console.WriteLine ("> " + command);
-					string[] words = command.Trim ().Split (' ');
+					string[] words = command.Trim ().Split (' ', StringSplitOptions.RemoveEmptyEntries);
 					// A wait lets the game run on in its own time; in the background the time passes for real.
 					if (words [0] == "wait" && words.Length > 1 && !Engine.Paused)
 						waitUntil = gameTime + float.Parse (words [1], CultureInfo.InvariantCulture);

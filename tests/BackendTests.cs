@@ -1,4 +1,5 @@
-// Jobs 2, 8 (the backend's random players), 17 and 18 against the backend stand-in (stubs/LudoServer) started in this process.
+// The registration, the backend's random players, the update check and the ad, against the backend stand-in
+// (stubs/LudoServer) started in this process.
 using System;
 using gartaren.eleven.ludo;
 using LudoServer;

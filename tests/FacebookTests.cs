@@ -1,4 +1,4 @@
-// Job 4: Facebook login through the sign-in stand-in (PARCHISI_FB_ACCOUNT), registered with the backend stand-in started in this process; Share.
+// Facebook login through the sign-in stand-in (PARCHISI_FB_ACCOUNT), registered with the backend stand-in started in this process; Share.
 using System;
 using System.IO;
 using System.Net.Http;

@@ -1,4 +1,4 @@
-// Jobs 5, 6 and 20 of DESIGN.md: a match against the computer, pass-and-play on one device and the cheat panel, played
+// A match against the computer, pass-and-play on one device and the cheat panel, played
 // from the Player: the player's colour is driven by its own taps (its roll button when it answers, then a playable piece
 // and Roll1/Roll2 when offered), the computer plays the others, with real dice, until the end screen.
 using System;
@@ -138,7 +138,7 @@ namespace ParchisiLive.Tests
 			return go.GetComponent<UILabel> ().text;
 		}
 
-		// ---------------------------------------------------------------- job 5: against the computer
+		// ---------------------------------------------------------------- against the computer
 
 		[Theory]
 		[InlineData ("Versus2", "Green")]
@@ -202,7 +202,7 @@ namespace ParchisiLive.Tests
 			Assert.Equal (string.Format ("{0:n0}", gold), Text ("MenuScreen/Gold"));
 		}
 
-		// ---------------------------------------------------------------- job 6: pass-and-play
+		// ---------------------------------------------------------------- pass-and-play
 
 		[Fact]
 		public void PassAndPlayForThreeInTheSecondSeatingListsThePlacesByTheTypedNames ()
@@ -229,7 +229,7 @@ namespace ParchisiLive.Tests
 			Assert.True (Screen ("MenuScreen"), device.Show ());
 		}
 
-		// ---------------------------------------------------------------- job 20: the cheat panel
+		// ---------------------------------------------------------------- the cheat panel
 
 		[Fact]
 		public void TheCheatPanelShowsItsValuesAndTheColourRollsAndPlaysThem ()

@@ -1,4 +1,4 @@
-// Jobs 1 (a later start), 2, 3, 13, 14, 15, 16 and 21 of DESIGN.md: the login, the Menu and its dialogs, played from the Player.
+// The login, a later start, the Menu and its dialogs, the back key and the menu's components, played from the Player.
 using System;
 using System.Collections.Generic;
 using System.IO;

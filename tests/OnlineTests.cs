@@ -1,4 +1,4 @@
-// Jobs 7 to 12 and 19 of DESIGN.md: online play between two devices through the Photon relay (stubs/PhotonServer),
+// Online play between two devices through the Photon relay (stubs/PhotonServer),
 // each test with a relay and a backend of its own. One device is the Player's host in this process, its frames run in
 // real time (the network needs it: `wait` would fast-forward); the other is a Player process (examples/Player, the
 // Player.dll built beside these tests) fed its commands on standard input, as the README shows.
@@ -348,7 +348,7 @@ namespace ParchisiLive.Tests
 			});
 		}
 
-		// ---------------------------------------------------------------- job 7
+		// ---------------------------------------------------------------- a random match
 
 		[Fact]
 		public void TwoDevicesFindEachOtherAndPlayTheSameMatchToItsEnd ()
@@ -389,7 +389,7 @@ namespace ParchisiLive.Tests
 			Assert.Equal (900, remote.Pref ("Gold"));
 		}
 
-		// ---------------------------------------------------------------- jobs 7 and 9
+		// ---------------------------------------------------------------- a room filled with bots
 
 		[Fact]
 		public void AFourPlayerRoomOfTwoIsFilledWithBotsAfter20SecondsThatTheMasterPlaysOnBothDevices ()
@@ -431,7 +431,7 @@ namespace ParchisiLive.Tests
 			AssertSameBoardAsMaster (here, gm);
 		}
 
-		// ---------------------------------------------------------------- job 8
+		// ---------------------------------------------------------------- no opponent: bots
 
 		[Fact]
 		public void WithNoOpponentIn20SecondsTheMatchIsAgainstBotsNamedAfterTheBackendsPlayers ()
@@ -462,7 +462,7 @@ namespace ParchisiLive.Tests
 			Assert.Equal (bot, Text (here, (gm.PlayerTeam == GameRules.Team.Blue ? "Green" : "Blue") + "Box/Holder/Name"));
 		}
 
-		// ---------------------------------------------------------------- job 11
+		// ---------------------------------------------------------------- chat
 
 		[Fact]
 		public void ChatPhrasesAndEmoticonsShowOnBothDevices ()
@@ -482,7 +482,7 @@ namespace ParchisiLive.Tests
 			Assert.DoesNotContain ("[ChatScreen]", remote.ShowUntil (s => !s.Contains ("[ChatScreen]")));
 		}
 
-		// ---------------------------------------------------------------- job 12
+		// ---------------------------------------------------------------- leaving, missed turns, lost connection
 
 		[Fact]
 		public void AbandoningIsALossAndTheOpponentLeftWinsWithTheLeaversPiecesGone ()
@@ -563,7 +563,7 @@ namespace ParchisiLive.Tests
 			Assert.StartsWith ("[MenuScreen] Ana", here.Show ());
 		}
 
-		// ---------------------------------------------------------------- job 19
+		// ---------------------------------------------------------------- pause and resume
 
 		[Fact]
 		public void AfterAPauseUnder30SecondsTheBoardComesFromTheMasterAnd30OrMoreDisconnects ()
@@ -599,7 +599,7 @@ namespace ParchisiLive.Tests
 			Assert.Contains ("OPPONENT DISCONNECTED. YOU WON 200 COINS", remote.ShowUntil (s => s.Contains ("[GameOverScreen]")));
 		}
 
-		// ---------------------------------------------------------------- jobs 7 and 10 offline
+		// ---------------------------------------------------------------- offline
 
 		[Fact]
 		public void OfflineOnlineAndPlayWithFriendsGiveTheNoInternetDialog ()
@@ -621,7 +621,7 @@ namespace ParchisiLive.Tests
 			}
 		}
 
-		// ---------------------------------------------------------------- job 10
+		// ---------------------------------------------------------------- private rooms
 
 		[Fact]
 		public void APrivateRoomCodeBringsAFriendIntoTheSameMatchPlayedToItsEnd ()

@@ -1,4 +1,4 @@
-// The rules jobs 5 and 6 rest on, played by the game's own MovesManager and AIManager on a board loaded with
+// The rules of a match, played by the game's own MovesManager and AIManager on a board loaded with
 // GameManager.UpdateBoard in a real match started from the scene; dice forced with the cheat panel.
 using System;
 using System.Linq;

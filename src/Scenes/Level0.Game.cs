@@ -1,4 +1,4 @@
-// Level 0, part three: finding a match, the game screen (board, the four player boxes, cheat panel), the chat,
+// Level 0: finding a match, the game screen (board, the four player boxes, cheat panel), the chat,
 // and the prefabs under the inactive "Prefabs" root (tile, piece, log row, emoticon).
 using UnityEngine;
 using GAF.Core;

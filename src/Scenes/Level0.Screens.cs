@@ -1,4 +1,4 @@
-// Level 0, part two: the screens before a match (login, profile, menu, the match choices, private rooms) and the dialogs.
+// Level 0: the screens before a match (login, profile, menu, the match choices, private rooms) and the dialogs.
 using UnityEngine;
 
 namespace gartaren.eleven.ludo {

@@ -243,7 +243,7 @@ namespace gartaren.eleven.ludo
 							pieceTrans.parent = _board.regionHomes [3];
 							pieceObject.transform.localPositionTo (animationTimer, yellowHouse, false);
 						}
-						pieceTrans.localScale = new Vector3 (0.5f, 0.5f, 0.5f);
+						pieceTrans.localScale = scaleHalf;
 						_gameManager._screenManager._sound.OnHouse ();
 						_gameManager.movedForSpecialRoll = false;
 						//special roll is 10 for housing a piece
@@ -435,20 +435,20 @@ namespace gartaren.eleven.ludo
 				    _gameManager.PlayerTeam == GameRules.Team.Yellow || _gameManager.IsLocalMultiplayer ()) {
 					//either blue or yellow moves to green's home path
 					if (tileId >= 24 && tileId <= 47) {
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
 						//new piece is higher than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
@@ -457,46 +457,46 @@ namespace gartaren.eleven.ludo
 					//either red or green moves to blue's home path
 					if (tileId >= 0 && tileId <= 23 || tileId >= 48 && tileId <= 71) {
 						//new piece is higher than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
 						//new piece is lower than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 					}
 				} else if (_gameManager.PlayerTeam == GameRules.Team.Green) {
-					PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-					tileId = path [movingPiece.GetIndex ()];
+					PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+					tileId = path [originalPiece.GetIndex ()];
 					if (tileId >= 24 && tileId <= 47) {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 					} else if (tileId >= 72 && tileId <= 95) {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is higher than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
@@ -632,20 +632,20 @@ namespace gartaren.eleven.ludo
 				    _gameManager.PlayerTeam == GameRules.Team.Yellow || _gameManager.IsLocalMultiplayer ()) {
 					//either blue or yellow moves to green's home path
 					if (tileId >= 24 && tileId <= 47) {
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
 						//new piece is higher than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
@@ -654,46 +654,46 @@ namespace gartaren.eleven.ludo
 					//either red or green moves to blue's home path
 					if (tileId >= 0 && tileId <= 23 || tileId >= 48 && tileId <= 71) {
 						//new piece is higher than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
 						//new piece is lower than original one
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 					}
 				} else if (_gameManager.PlayerTeam == GameRules.Team.Green) {
-					PieceManager movingPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
-					tileId = path [movingPiece.GetIndex ()];
+					PieceManager originalPiece = currentTile.tileContentParent.GetChild (0).GetComponent<PieceManager> ();
+					tileId = path [originalPiece.GetIndex ()];
 					if (tileId >= 24 && tileId <= 47) {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 					} else if (tileId >= 72 && tileId <= 95) {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is higher than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 						pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 					} else {
-						movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-						movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-						movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+						originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+						originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+						originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 						//new piece is lower than original one
 						pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 						pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
@@ -835,13 +835,13 @@ namespace gartaren.eleven.ludo
 					if (_gameManager.PlayerTeam == GameRules.Team.Blue
 					    || _gameManager.PlayerTeam == GameRules.Team.Yellow || _gameManager.IsLocalMultiplayer ()) {
 						//either blue or yellow moves to green's home path
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0)
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0)
                             .GetComponent<PieceManager> ();
-						int tileId = path [movingPiece.GetIndex ()];
+						int tileId = path [originalPiece.GetIndex ()];
 						if (tileId >= 24 && tileId <= 47) {							
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 							//new piece is lower than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
@@ -849,58 +849,58 @@ namespace gartaren.eleven.ludo
 						} 
 						//moving piece is higher than original one 
 						else {							
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 							pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 						}
 					} else if (_gameManager.PlayerTeam == GameRules.Team.Green) {						
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0)
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0)
                             .GetComponent<PieceManager> ();
-						int tileId = path [movingPiece.GetIndex ()];
+						int tileId = path [originalPiece.GetIndex ()];
 						if (tileId >= 24 && tileId <= 47) {
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 							//new piece is lower than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 							pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 						} else if (tileId >= 72 && tileId <= 95) {
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 							//new piece is higher than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 							pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 						} else {
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 							//new piece is lower than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
 							pieceManager.piecePartThree.depth = currentTile.depthThree + 6;
 						}
 					} else if (_gameManager.PlayerTeam == GameRules.Team.Red) {						
-						PieceManager movingPiece = currentTile.tileContentParent.GetChild (0)
+						PieceManager originalPiece = currentTile.tileContentParent.GetChild (0)
                             .GetComponent<PieceManager> ();
-						int tileId = path [movingPiece.GetIndex ()];
+						int tileId = path [originalPiece.GetIndex ()];
 						if (tileId >= 24 && tileId <= 47) {	
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 6;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 6;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 6;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 6;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 6;
 							//new piece is lower than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 9;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 9;
 							pieceManager.piecePartThree.depth = currentTile.depthThree + 9;
 						} else {							
-							movingPiece.piecePartOne.depth = currentTile.depthOne + 9;
-							movingPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
-							movingPiece.piecePartThree.depth = currentTile.depthThree + 9;
+							originalPiece.piecePartOne.depth = currentTile.depthOne + 9;
+							originalPiece.piecePartTwo.depth = currentTile.depthTwo + 9;
+							originalPiece.piecePartThree.depth = currentTile.depthThree + 9;
 							//new piece is lower than original one
 							pieceManager.piecePartOne.depth = currentTile.depthOne + 6;
 							pieceManager.piecePartTwo.depth = currentTile.depthTwo + 6;
@@ -913,17 +913,17 @@ namespace gartaren.eleven.ludo
 
 					PieceManager lastPiece = currentTile.tileContentParent.GetChild (0)
                         .GetComponent<PieceManager> ();					
-					int lastPiecePath = path [lastPiece.GetIndex ()];
-					if (lastPiecePath == 0 ||
-					    lastPiecePath == 2 ||
-					    lastPiecePath == 88 ||
-					    lastPiecePath == 72 ||
-					    lastPiecePath == 71 ||
-					    lastPiecePath == 69 ||
-					    lastPiecePath == 31 ||
-					    lastPiecePath == 47) {
-						lastPiece.transform.localScale = new Vector3 (0.75f, 0.75f, 1f);
-						currentTile.tileContentParent.GetChild (1).transform.localScale = new Vector3 (0.75f, 0.75f, 1f);
+					int lastPieceTileId = path [lastPiece.GetIndex ()];
+					if (lastPieceTileId == 0 ||
+					    lastPieceTileId == 2 ||
+					    lastPieceTileId == 88 ||
+					    lastPieceTileId == 72 ||
+					    lastPieceTileId == 71 ||
+					    lastPieceTileId == 69 ||
+					    lastPieceTileId == 31 ||
+					    lastPieceTileId == 47) {
+						lastPiece.transform.localScale = scale_75;
+						currentTile.tileContentParent.GetChild (1).transform.localScale = scale_75;
 						currentTile.tileContentGrid.cellWidth = 10;
 					}
 				}
@@ -1047,19 +1047,19 @@ namespace gartaren.eleven.ludo
 		/*Transition effect for send home*/
 		private IEnumerator TweenPieceHome (int currentIndex, GameRules.Team team, GameObject piece, PieceManager pieceMan)
 		{			
-			List<int> possibleMoves = new List<int> ();
+			List<int> path = new List<int> ();
 			isSendingHome = true;
 			if (team == GameRules.Team.Blue) {
-				possibleMoves = _movesHandler.blueMoves;
+				path = _movesHandler.blueMoves;
 			} else if (team == GameRules.Team.Red) {
-				possibleMoves = _movesHandler.redMoves;
+				path = _movesHandler.redMoves;
 			} else if (team == GameRules.Team.Green) {			
-				possibleMoves = _movesHandler.greenMoves;
+				path = _movesHandler.greenMoves;
 			} else {
-				possibleMoves = _movesHandler.yellowMoves;
+				path = _movesHandler.yellowMoves;
 			}
 			for (int i = currentIndex; i > 0; i--) {
-				piece.transform.positionTo (0.04f, _board.tileTransforms [possibleMoves [i]].position, false);
+				piece.transform.positionTo (0.04f, _board.tileTransforms [path [i]].position, false);
 				yield return new WaitForSeconds (0.04f);
 			}
 			piece.transform.localPositionTo (0.04f, vectZero, false);

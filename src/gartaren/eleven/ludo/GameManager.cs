@@ -690,7 +690,7 @@ namespace gartaren.eleven.ludo
 
 		public void ExtraMove ()
 		{
-			int extra = 0;
+			int movablePieces = 0;
 			PieceManager[] playerPieces = new PieceManager[4];
 			if (IsBlueTurn ()) {
 				playerPieces = _board.bluePieces;
@@ -749,13 +749,13 @@ namespace gartaren.eleven.ludo
 					if ((pieceManagers [i].GetIndex () + GameRules.diceValuex1) < 72 || (pieceManagers [i].GetIndex () + GameRules.diceValuex2 < 72)) {
 						if ((!_AI.HasBlockades (pieceManagers [i].Team, pieceManagers [i].GetIndex (), GameRules.diceValuex1, moves) && !_AI.HasOppnInSafeTile (pieceManagers [i].Team, pieceManagers [i].GetIndex (), GameRules.diceValuex1, moves))
 							|| (!_AI.HasBlockades (pieceManagers [i].Team, pieceManagers [i].GetIndex (), GameRules.diceValuex2, moves) && !_AI.HasOppnInSafeTile (pieceManagers [i].Team, pieceManagers [i].GetIndex (), GameRules.diceValuex2, moves))) {
-							extra++;
+							movablePieces++;
 						}
 					}
 				}
 			}
 
-			if (extra == 1 && IsPlayerTurn()) {
+			if (movablePieces == 1 && IsPlayerTurn()) {
 				//We want the game to not wait for the user to tap on the pieces as theres only 1 piece to move
 				_moves.AutomatePlayersMove();
 			}
@@ -1099,35 +1099,35 @@ namespace gartaren.eleven.ludo
 		}
 
 		public void OnQuit(Team playerQuitTeam) {
-			PieceManager[] tempPM = null;
+			PieceManager[] quitTeamPieces = null;
 			if (playerQuitTeam == Team.Blue) 
 			{
 				_board.regionWinnerIndicator[0].SetActive(true);
 				_board.regionWinnerIndicator[0].transform.GetChild(0).gameObject.SetActive(true);
-				tempPM = _board.bluePieces;
+				quitTeamPieces = _board.bluePieces;
 			} 
 			else if (playerQuitTeam == Team.Red) 
 			{
 				_board.regionWinnerIndicator[1].SetActive(true);
 				_board.regionWinnerIndicator[1].transform.GetChild(0).gameObject.SetActive(true);
-				tempPM = _board.redPieces;
+				quitTeamPieces = _board.redPieces;
 			} 
 			else if (playerQuitTeam == Team.Green) 
 			{
 				_board.regionWinnerIndicator[2].SetActive(true);
 				_board.regionWinnerIndicator[2].transform.GetChild(0).gameObject.SetActive(true);
-				tempPM = _board.greenPieces;
+				quitTeamPieces = _board.greenPieces;
 			} 
 			else 
 			{
 				_board.regionWinnerIndicator[3].SetActive(true);
 				_board.regionWinnerIndicator[3].transform.GetChild(0).gameObject.SetActive(true);
-				tempPM = _board.yellowPieces;
+				quitTeamPieces = _board.yellowPieces;
 			}
 
 			for (int i = 0; i < 4; i++) {
-				TileManager currentTileParent = tempPM[i].currentTileParent;
-				Destroy(tempPM[i].gameObject);
+				TileManager currentTileParent = quitTeamPieces[i].currentTileParent;
+				Destroy(quitTeamPieces[i].gameObject);
 				if (currentTileParent != null) {
 					int childCountTemp = currentTileParent.tileContentParent.childCount;
 					Vector3 scale = new Vector3(1f, 1f, 1f);
@@ -1762,11 +1762,11 @@ namespace gartaren.eleven.ludo
 		{
 			OnJoinRoom = true;
 			_screenManager.OnJoiningPrivateRoom (false);
-			string temp = _screenManager.joinRoomString.text;
-			if (temp == "ROOM CODE") {
+			string roomCode = _screenManager.joinRoomString.text;
+			if (roomCode == "ROOM CODE") {
 				roomData = 0;
 			} else {
-				roomData = int.Parse (temp);
+				roomData = int.Parse (roomCode);
 			}
 			_photon.Connect ();
 		}
@@ -2136,9 +2136,9 @@ namespace gartaren.eleven.ludo
 			for(int i=0;i<tilesCount;i++) {
 				_board.tiles[i].tileContentGrid.enabled = true;
 				if(_board.tiles[i].tileContentParent.childCount == 2 && _board.tiles[i].tileProperty != TileStatus.Home) {
-					_board.tiles[i].tileBackground.color = Color.grey;
-					_board.tiles[i].tileBackground2.color = Color.grey;
-					_board.tiles[i].tileBackground3.color = Color.grey;
+					_board.tiles[i].tileBackground.color = blockedTile;
+					_board.tiles[i].tileBackground2.color = blockedTile;
+					_board.tiles[i].tileBackground3.color = blockedTile;
 				}
 			}
 
@@ -2151,6 +2151,7 @@ namespace gartaren.eleven.ludo
 			char[] c = part.ToCharArray();
 			int position = 0;
 			int region = 0;
+			int tileId = 0;
 			PieceManager pm = null;
 			List<int> moves = new List<int>();
 			if(c[0] == 'B') {
@@ -2195,8 +2196,8 @@ namespace gartaren.eleven.ludo
 						}
 						if(PlayerTeam == Team.Blue || PlayerTeam == Team.Yellow || IsLocalMultiplayer()) {
 							PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
-							pieceIndex = moves[pm2.GetIndex()];
-							if(pieceIndex >= 24 && pieceIndex <= 47) {
+							tileId = moves[pm2.GetIndex()];
+							if(tileId >= 24 && tileId <= 47) {
 								pm2.piecePartOne.depth = tm.depthOne + 9;
 								pm2.piecePartTwo.depth = tm.depthTwo + 9;
 								pm2.piecePartThree.depth = tm.depthThree + 9;
@@ -2213,15 +2214,15 @@ namespace gartaren.eleven.ludo
 							}
 						} else if(PlayerTeam == Team.Green) {
 							PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
-							pieceIndex = moves[pm2.GetIndex()];
-							if(pieceIndex >= 24 && pieceIndex <= 47) {
+							tileId = moves[pm2.GetIndex()];
+							if(tileId >= 24 && tileId <= 47) {
 								pm2.piecePartOne.depth = tm.depthOne + 6;
 								pm2.piecePartTwo.depth = tm.depthTwo + 6;
 								pm2.piecePartThree.depth = tm.depthThree + 6;
 								pm.piecePartOne.depth = tm.depthOne + 9;
 								pm.piecePartTwo.depth = tm.depthTwo + 9;
 								pm.piecePartThree.depth = tm.depthThree + 9;
-							} else if(pieceIndex >= 72 && pieceIndex <= 95) {
+							} else if(tileId >= 72 && tileId <= 95) {
 								pm2.piecePartOne.depth = tm.depthOne + 9;
 								pm2.piecePartTwo.depth = tm.depthTwo + 9;
 								pm2.piecePartThree.depth = tm.depthThree + 9;
@@ -2238,8 +2239,8 @@ namespace gartaren.eleven.ludo
 							}
 						} else if(PlayerTeam == Team.Red) {
 							PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
-							pieceIndex = moves[pm2.GetIndex()];
-							if(pieceIndex >= 24 && pieceIndex <= 47) {
+							tileId = moves[pm2.GetIndex()];
+							if(tileId >= 24 && tileId <= 47) {
 								pm2.piecePartOne.depth = tm.depthOne + 6;
 								pm2.piecePartTwo.depth = tm.depthTwo + 6;
 								pm2.piecePartThree.depth = tm.depthThree + 6;
@@ -2270,9 +2271,9 @@ namespace gartaren.eleven.ludo
 						for (int i=0;i<tileContentChildCount;i++) {
 							tm.tileContentParent.GetChild(i).localScale = new Vector3 (1f, 1f, 1f);
 						}
-						pieceIndex = moves[pm.GetIndex()];
+						tileId = moves[pm.GetIndex()];
 						if(PlayerTeam == Team.Blue || PlayerTeam == Team.Yellow || IsLocalMultiplayer()) {
-							if(pieceIndex >= 24 && pieceIndex <= 47) {
+							if(tileId >= 24 && tileId <= 47) {
 								PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
 								pm2.piecePartOne.depth = tm.depthOne + 9;
 								pm2.piecePartTwo.depth = tm.depthTwo + 9;
@@ -2290,7 +2291,7 @@ namespace gartaren.eleven.ludo
 								pm.piecePartThree.depth = tm.depthThree + 9;
 							}
 						} else if(PlayerTeam == Team.Red) {
-							if((pieceIndex >= 0 && pieceIndex <= 23) || (pieceIndex >= 48 && pieceIndex <= 71)) {
+							if((tileId >= 0 && tileId <= 23) || (tileId >= 48 && tileId <= 71)) {
 								PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
 								pm2.piecePartOne.depth = tm.depthOne + 9;
 								pm2.piecePartTwo.depth = tm.depthTwo + 9;
@@ -2309,15 +2310,15 @@ namespace gartaren.eleven.ludo
 							}
 						} else if(PlayerTeam == Team.Green) {
 							PieceManager pm2 = tm.tileContentParent.GetChild(0).GetComponent<PieceManager>();
-							pieceIndex = moves[pm2.GetIndex()];
-							if(pieceIndex >= 24 && pieceIndex <= 47) {
+							tileId = moves[pm2.GetIndex()];
+							if(tileId >= 24 && tileId <= 47) {
 								pm2.piecePartOne.depth = tm.depthOne + 6;
 								pm2.piecePartTwo.depth = tm.depthTwo + 6;
 								pm2.piecePartThree.depth = tm.depthThree + 6;
 								pm.piecePartOne.depth = tm.depthOne + 9;
 								pm.piecePartTwo.depth = tm.depthTwo + 9;
 								pm.piecePartThree.depth = tm.depthThree + 9;
-							} else if(pieceIndex >= 72 && pieceIndex <= 95) {
+							} else if(tileId >= 72 && tileId <= 95) {
 								pm2.piecePartOne.depth = tm.depthOne + 9;
 								pm2.piecePartTwo.depth = tm.depthTwo + 9;
 								pm2.piecePartThree.depth = tm.depthThree + 9;
@@ -2418,15 +2419,15 @@ namespace gartaren.eleven.ludo
 				_board.regionHomeGrids[region].enabled = true;
 			} else if (position == -1) {
 				pm.currentTileParent = null;
-				int center = -1;
+				int freeSlot = -1;
 				for (int i=0;i<4;i++) {
 					if (_board.pieceParentGrids[region].GetChild(i).childCount == 0) {
-						center = i;
+						freeSlot = i;
 						break;
 					}
 				}
-				if (center != -1) {
-					pm.transform.parent = _board.pieceParentGrids[region].GetChild(center);
+				if (freeSlot != -1) {
+					pm.transform.parent = _board.pieceParentGrids[region].GetChild(freeSlot);
 					pm.transform.localPosition = Vector3.zero;
 				}
 			}

@@ -161,7 +161,6 @@ public class ScreenManager : MonoBehaviour {
 	Vector3 halfVect = new Vector3(.5f,.5f,.5f);
 	float animTimer = 0.13f;
 	Vector3 vectZero = Vector3.zero;
-	Vector3 zeroVect = Vector3.zero;
 
 
 	public CrownAnimation crownAnim;
@@ -768,9 +767,9 @@ public class ScreenManager : MonoBehaviour {
 		}
 	}
 
-	IEnumerator TweenOutAlpha (UIPanel sprite) {
-		while (sprite.alpha > 0f) {
-			sprite.alpha -= 0.2f;
+	IEnumerator TweenOutAlpha (UIPanel panel) {
+		while (panel.alpha > 0f) {
+			panel.alpha -= 0.2f;
 			yield return new WaitForSeconds(0.01f);
 		}
 	}
@@ -1017,7 +1016,7 @@ public class ScreenManager : MonoBehaviour {
 		}
 
 		for (int i = 0 ; i < 4 ; i++) {
-			(_pieces[i] as PieceManager).PiecePlayed();
+			_pieces[i].PiecePlayed();
 		}
 
 		if (_gameManager.specialWait) {
@@ -1477,7 +1476,7 @@ public class ScreenManager : MonoBehaviour {
     	chatUI.transform.localPosition = new Vector3(0f,-500f,0f);
 		chatUI.SetActive(true);
 
-		PositionTweenProperty positionProperty = new PositionTweenProperty(zeroVect, false, false);
+		PositionTweenProperty positionProperty = new PositionTweenProperty(vectZero, false, false);
 		GoTweenConfig config = new GoTweenConfig();
 		config.addTweenProperty(positionProperty);
 		GoTween tween = new GoTween(chatUI.transform,animTimer,config);
@@ -1554,7 +1553,7 @@ public class ScreenManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(2f);
 
-		scaleProperty = new ScaleTweenProperty(zeroVect, false);
+		scaleProperty = new ScaleTweenProperty(vectZero, false);
 		config = new GoTweenConfig();
 		config.addTweenProperty(scaleProperty);
 		tween = new GoTween(emoticonTrans,animTimer,config);
@@ -1606,7 +1605,7 @@ public class ScreenManager : MonoBehaviour {
 
 		yield return new WaitForSeconds(1f);
 
-		scaleProperty = new ScaleTweenProperty(zeroVect, false);
+		scaleProperty = new ScaleTweenProperty(vectZero, false);
 		config = new GoTweenConfig();
 		config.addTweenProperty(scaleProperty);
 		tween = new GoTween(chatBoxDisplays[teamIndex],animTimer,config);

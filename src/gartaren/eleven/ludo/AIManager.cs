@@ -457,7 +457,7 @@ namespace gartaren.eleven.ludo
                         }
                         if(_board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue + k]].tileContentParent.childCount > 0 
                             && _board.tiles[finalMoves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue + k]].tileContentParent.GetChild(0).GetComponent<PieceManager>().Team != pieceManagers[i].Team
-                            && !DontPassOppn(pieceManagers[awakePieces[i]],finalMoves)
+                            && !PassesOppn(pieceManagers[awakePieces[i]],finalMoves)
                             &&!HasBlockades(pieceManagers[awakePieces[i]].Team, pieceManagers[awakePieces[i]].GetIndex(), GameRules.diceValue, finalMoves)
                             && !HasOppnInSafeTile(pieceManagers[awakePieces[i]].Team, pieceManagers[awakePieces[i]].GetIndex(), GameRules.diceValue, finalMoves)
                             && _moves.AwakePieceHasValidMove(pieceManagers[awakePieces[i]])){
@@ -517,7 +517,7 @@ namespace gartaren.eleven.ludo
             return -1;
         }
 
-        bool DontPassOppn(PieceManager piece, List<int> moves){
+        bool PassesOppn(PieceManager piece, List<int> moves){
             int start = piece.GetIndex();
             GameRules.Team team = piece.Team;
             int end = start + GameRules.diceValue;

@@ -13,7 +13,7 @@ namespace gartaren.eleven.ludo {
 		Color colorWhite = Color.white, colorGrey = Color.grey;
 
 		//Vector Cache for moving the vector around
-		Vector3 zeroVect = new Vector3 (0f, -274f, 0f);
+		Vector3 turnIndicatorPosition = new Vector3 (0f, -274f, 0f);
 		Vector3 animateTo = new Vector3 (-20f, 0f, 0f), forward = new Vector3 (-10f, 0f, 0f), backward = new Vector3 (10f, 0f, 0f);
 
 		//Screens
@@ -761,7 +761,7 @@ namespace gartaren.eleven.ludo {
 				if (_gameManager.IsVs2 ())
 					turnIndicator.transform.localPosition = new Vector3 (116f, -274f, 0f);
 				else
-					turnIndicator.transform.localPosition = zeroVect;
+					turnIndicator.transform.localPosition = turnIndicatorPosition;
 			}
 			if (!_gameManager.IsOnlineMultiplayer () && pieceLoc != null) {
 				for (int i = 0; i < 4; i++) {

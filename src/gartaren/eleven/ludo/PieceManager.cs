@@ -292,58 +292,58 @@ namespace gartaren.eleven.ludo
 
 
 
-                        int il = teamMoves[index];
+                        int tileId = teamMoves[index];
                         if ((_gameManager.PlayerTeam == GameRules.Team.Blue)||(_gameManager.IsLocalMultiplayer ()== true  ))
                         {
-                            if (il == 79 || il == 87 || il ==  95 || il == 78 || il ==  86 || il ==  94)
+                            if (tileId == 79 || tileId == 87 || tileId ==  95 || tileId == 78 || tileId ==  86 || tileId ==  94)
                             {
                                 pieceMovesObject.transform.localScale = new Vector3(-1, 1, 1);
                                 pieceMovesObject.transform.localPosition = new Vector3(-20f, 48.8f, 0);
                             }
                             else
                             {
-                                pieceMovesObject.transform.localScale = new Vector3(1, 1, 1);
+                                pieceMovesObject.transform.localScale = scaleOne;
                                 pieceMovesObject.transform.localPosition = new Vector3(14, 48.8f, 0);
                             }
                         }
                         else if (_gameManager.PlayerTeam == GameRules.Team.Red)
                         {
                           
-                            if (il == 18 || il == 19 || il == 20 ||  il  == 21 || il  == 22 || il  ==  23)
+                            if (tileId == 18 || tileId == 19 || tileId == 20 ||  tileId  == 21 || tileId  == 22 || tileId  ==  23)
                             {
                                 pieceMovesObject.transform.localScale = new Vector3(-1, 1, 1);
                                 pieceMovesObject.transform.localPosition = new Vector3(-20f, 48.8f, 0);
                             }
                             else
                             {
-                                pieceMovesObject.transform.localScale = new Vector3(1, 1, 1);
+                                pieceMovesObject.transform.localScale = scaleOne;
                                 pieceMovesObject.transform.localPosition = new Vector3(14, 48.8f, 0);
                             }
                         }
                         else if (_gameManager.PlayerTeam == GameRules.Team.Green)
                         {
-                            if (il == 41 || il == 33 || il == 25 ||  il  == 40 || il  == 32 || il  ==  24)
+                            if (tileId == 41 || tileId == 33 || tileId == 25 ||  tileId  == 40 || tileId  == 32 || tileId  ==  24)
                             {
                                 pieceMovesObject.transform.localScale = new Vector3(-1, 1, 1);
                                 pieceMovesObject.transform.localPosition = new Vector3(-20f, 48.8f, 0);
                             }
                             else
                             {
-                                pieceMovesObject.transform.localScale = new Vector3(1, 1, 1);
+                                pieceMovesObject.transform.localScale = scaleOne;
                                 pieceMovesObject.transform.localPosition = new Vector3(14, 48.8f, 0);
                             }
                         }
                         else if (_gameManager.PlayerTeam == GameRules.Team.Yellow)
                         {
                             
-                            if (il ==  51  ||  il  == 52 || il  == 53 || il  ==  48 || il  == 49 ||  il  == 50)
+                            if (tileId ==  51  ||  tileId  == 52 || tileId  == 53 || tileId  ==  48 || tileId  == 49 ||  tileId  == 50)
                             {
                                 pieceMovesObject.transform.localScale = new Vector3(-1, 1, 1);
                                 pieceMovesObject.transform.localPosition = new Vector3(-20f, 48.8f, 0);
                             }
                             else
                             {
-                                pieceMovesObject.transform.localScale = new Vector3(1, 1, 1);
+                                pieceMovesObject.transform.localScale = scaleOne;
                                 pieceMovesObject.transform.localPosition = new Vector3(14, 48.8f, 0);
                             }
                         }

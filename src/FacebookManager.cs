@@ -144,8 +144,7 @@ public class FacebookManager : MonoBehaviour {
 
     void GetFriendsCallback(IGraphResult result) {
         var jsonResult = Facebook.MiniJSON.Json.Deserialize(result.RawResult) as Dictionary<string, object>;
-        var data = new List<object>();
-        data = (List<object>)jsonResult["data"];
+        var data = (List<object>)jsonResult["data"];
         List<string> ids = new List<string>();
         int friendsCount = data.Count;
         for (int i = 0; i < friendsCount; i++) {

@@ -380,7 +380,7 @@ public class LocalMultiplayerSettingsHandler : MonoBehaviour
 
 		for (int i = 0; i < 100; i++) {
 			animTarget.fillAmount += 0.1f;
-			yield return new WaitForSeconds (1f * Time.deltaTime);
+			yield return new WaitForSeconds (Time.deltaTime);
 		}
 	}
 }

@@ -36,28 +36,25 @@ public class PhotonManager : Photon.MonoBehaviour {
 			byte MaxPlayersPerRoom4 = 4;
 			Hashtable props = new Hashtable ();
 			props.Add("playercount","4");	
-			Hashtable pr = props;
 
 			string RoomName = "Room " + PhotonNetwork.GetRoomList().Length;
-			PhotonNetwork.JoinRandomRoom (pr, MaxPlayersPerRoom4);
+			PhotonNetwork.JoinRandomRoom (props, MaxPlayersPerRoom4);
 		} else if (_gameManager.IsVs3 ()) {
 			numberOfPlayers = 3;
 			room.MaxPlayers = 3;
 			byte MaxPlayersPerRoom3 = 3;
 			Hashtable props = new Hashtable ();
 			props.Add("playercount","3");	
-			Hashtable pr = props;
 			string RoomName = "Room " + PhotonNetwork.GetRoomList().Length;
-			PhotonNetwork.JoinRandomRoom (pr, MaxPlayersPerRoom3);
+			PhotonNetwork.JoinRandomRoom (props, MaxPlayersPerRoom3);
 		} else {
 			numberOfPlayers = 2;
 			room.MaxPlayers = 2;
 			byte MaxPlayersPerRoom2 = 2;
 			Hashtable props = new Hashtable ();
 			props.Add("playercount","2");	
-			Hashtable pr = props;
 			string RoomName = "Room " + PhotonNetwork.GetRoomList().Length ;
-			PhotonNetwork.JoinRandomRoom (pr, MaxPlayersPerRoom2);
+			PhotonNetwork.JoinRandomRoom (props, MaxPlayersPerRoom2);
 		}
 	}
 

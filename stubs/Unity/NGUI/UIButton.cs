@@ -63,7 +63,7 @@ public class UISlider : MonoBehaviour
 	public float value {
 		get { return mValue; }
 		set {
-			mValue = UIWidget.Mathf01 (value);
+			mValue = UIWidget.Clamp01 (value);
 			EventDelegate.Execute (onChange);
 		}
 	}

@@ -14,7 +14,7 @@ public class UIWidget : MonoBehaviour
 	// The colour's alpha, kept within 0..1.
 	public float alpha {
 		get { return mColor.a; }
-		set { mColor.a = Mathf01 (value); }
+		set { mColor.a = Clamp01 (value); }
 	}
 
 	public int depth {
@@ -22,7 +22,7 @@ public class UIWidget : MonoBehaviour
 		set { mDepth = value; }
 	}
 
-	internal static float Mathf01 (float v)
+	internal static float Clamp01 (float v)
 	{
 		return v < 0f ? 0f : (v > 1f ? 1f : v);
 	}
@@ -51,7 +51,7 @@ public class UI2DSprite : UIWidget
 	// Kept within 0..1, like NGUI's.
 	public float fillAmount {
 		get { return mFillAmount; }
-		set { mFillAmount = Mathf01 (value); }
+		set { mFillAmount = Clamp01 (value); }
 	}
 }
 
@@ -61,6 +61,6 @@ public class UIPanel : MonoBehaviour
 
 	public float alpha {
 		get { return mAlpha; }
-		set { mAlpha = UIWidget.Mathf01 (value); }
+		set { mAlpha = UIWidget.Clamp01 (value); }
 	}
 }

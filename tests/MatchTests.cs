@@ -11,21 +11,9 @@ using Xunit;
 
 namespace ParchisiLive.Tests
 {
-	public class MatchTests : IDisposable
+	public class MatchTests
 	{
 		static readonly string[] Colours = { "Blue", "Red", "Green", "Yellow" };
-		readonly float frameStep = Engine.FrameStep;
-
-		public MatchTests ()
-		{
-			// Coarser frames: the same game, fewer frames a game second.
-			Engine.FrameStep = 1f / 60f;
-		}
-
-		public void Dispose ()
-		{
-			Engine.FrameStep = frameStep;
-		}
 
 		// ---------------------------------------------------------------- helpers
 
